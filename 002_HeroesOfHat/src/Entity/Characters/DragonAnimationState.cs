@@ -1,0 +1,31 @@
+namespace HeroesOfHat.Entity.Characters
+{
+    /// <summary>
+    ///     The set of possible dragon enemy animation states.
+    /// </summary>
+    public enum DragonAnimationState
+    {
+        /// <summary>
+        /// Dragon boss animations. Fly and Land share a line.
+        /// </summary>
+        Fly, Land,
+        FireBlowStand,
+        FireBlowStraightAhead,
+        FireBlowDown,
+        FireBlowAllDirection,
+        HitAbove,
+        HeadBob,
+        GetUp,
+        GetUp2,
+        SlamDown,
+        RearUpWingBat,
+        BiteAttack,
+        FireBall,
+        SitDown,
+        DeepBreath,
+        Die,
+        TailSwipe,
+        TakeOff,
+        Idle
+    }
+}
