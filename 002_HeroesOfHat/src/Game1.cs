@@ -54,6 +54,8 @@ namespace HeroesOfHat
             // Preferences only take effect when the device is created, so they must be set here in
             // the constructor.
             graphics.PreferMultiSampling = true;
+            // MonoGame first asks for 32 samples, which drivers may refuse; 4 keeps multisampling on.
+            graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = Math.Min(e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount, 4);
             
             graphics.SynchronizeWithVerticalRetrace = true;
             state.CullMode = CullMode.CullCounterClockwiseFace;

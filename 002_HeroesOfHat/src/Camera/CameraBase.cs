@@ -7,7 +7,6 @@ namespace HeroesOfHat.Camera
     using Microsoft.Xna.Framework.Input;
 
     using Triangle;
-    using Triangle.Primitives;
 
     /// <summary>
     /// Base camera that rebuilds its view matrix and frustum from a position and a target each

@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using HeroesOfHat.GUI;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Projectiles;

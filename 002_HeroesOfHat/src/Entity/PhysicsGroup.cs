@@ -51,6 +51,11 @@ namespace HeroesOfHat.Entity
         ///<summary>
         ///  KillerKrystal; these objects kill everything that comes into it.
         /// </summary>
-        KillerKrystal
+        KillerKrystal,
+
+        /// <summary>
+        ///  Entities that exist only on the local client.
+        /// </summary>
+        ClientOnly
     }
 }

@@ -19,5 +19,7 @@ namespace HeroesOfHat.Entity
         {
             this.level = level;
         }
+
+        public virtual void Update(GameTime gameTime) { }
     }
 }

@@ -21,7 +21,7 @@ using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Entity.Hats;
 using HeroesOfHat.Scenes;
 using HeroesOfHat.UI;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 namespace HeroesOfHat.Levels
 {

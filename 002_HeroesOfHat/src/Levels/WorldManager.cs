@@ -22,7 +22,7 @@ using HeroesOfHat.Entity.Projectiles.Hero_Specific;
 
 using HeroesOfHat.UI;
 using HeroesOfHat.Audio;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 namespace HeroesOfHat.Levels
 {

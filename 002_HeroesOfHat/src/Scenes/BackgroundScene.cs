@@ -16,7 +16,7 @@ using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Characters.Enemies;
 using HeroesOfHat.Audio;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Levels;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Scenes.Menu;

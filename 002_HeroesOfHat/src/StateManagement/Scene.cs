@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Input;
 
 using HeroesOfHat.Users;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 namespace HeroesOfHat.StateManagement
 {

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Content;
-using HeroesOfHat.Properties;
 using HeroesOfHat.UI;
 using HeroesOfHat.Scenes;
 using HeroesOfHat.Scenes.Menu;

@@ -37,29 +37,29 @@ namespace HeroesOfHat.UI
         /// </summary>
         private void generateRegions()
         {
-            textureRegionCollection[(int)CommonRegion.Banner] = new TextureRegion(commonAtlas, 0, 0, 361, 149);
-            textureRegionCollection[(int)CommonRegion.Bell] = new TextureRegion(commonAtlas, 0, 290, 78, 72);
-            textureRegionCollection[(int)CommonRegion.BellDark] = new TextureRegion(commonAtlas, 0, 218, 78, 72);
+            textureRegionCollection[(int)CommonRegion.AreYouSure] = new TextureRegion(commonAtlas, 0, 0, 361, 149);
+            textureRegionCollection[(int)CommonRegion.Collectable_Full] = new TextureRegion(commonAtlas, 0, 290, 78, 72);
+            textureRegionCollection[(int)CommonRegion.Collectable_Empty] = new TextureRegion(commonAtlas, 0, 218, 78, 72);
             // A 1x1 region, meant to be stretched over any size as a solid fill.
-            textureRegionCollection[(int)CommonRegion.BorderFill] = new TextureRegion(commonAtlas, 557, 212, 1, 1);
-            textureRegionCollection[(int)CommonRegion.BorderJoin] = new TextureRegion(commonAtlas, 0, 149, 104, 69);
-            textureRegionCollection[(int)CommonRegion.BorderPieceHor] = new TextureRegion(commonAtlas, 104, 149, 40, 21);
-            textureRegionCollection[(int)CommonRegion.BorderPieceHorFlip] = new TextureRegion(commonAtlas, 104, 170, 40, 21);
-            textureRegionCollection[(int)CommonRegion.BorderPieceVer] = new TextureRegion(commonAtlas, 361, 0, 425, 383);
-            textureRegionCollection[(int)CommonRegion.ClickArrowFlip] = new TextureRegion(commonAtlas, 144, 149, 55, 24);
-            textureRegionCollection[(int)CommonRegion.ClickArrow] = new TextureRegion(commonAtlas, 144, 173, 55, 24);
-            textureRegionCollection[(int)CommonRegion.HighlightExpand] = new TextureRegion(commonAtlas, 78, 218, 100, 100);
-            textureRegionCollection[(int)CommonRegion.HighlightNormal] = new TextureRegion(commonAtlas, 178, 218, 100, 100);
-            textureRegionCollection[(int)CommonRegion.HighlightShrink] = new TextureRegion(commonAtlas, 78, 318, 100, 100);
-            textureRegionCollection[(int)CommonRegion.HighlightUnselect] = new TextureRegion(commonAtlas, 178, 318, 100, 100);
-            textureRegionCollection[(int)CommonRegion.Hovering1] = new TextureRegion(commonAtlas, 361, 383, 100, 100);
-            textureRegionCollection[(int)CommonRegion.Hovering2] = new TextureRegion(commonAtlas, 461, 383, 100, 100);
-            textureRegionCollection[(int)CommonRegion.Hovering3] = new TextureRegion(commonAtlas, 561, 383, 100, 100);
-            textureRegionCollection[(int)CommonRegion.Hovering4] = new TextureRegion(commonAtlas, 661, 383, 100, 100);
-            textureRegionCollection[(int)CommonRegion.PlayerBetaFlip] = new TextureRegion(commonAtlas, 0, 362, 78, 79);
-            textureRegionCollection[(int)CommonRegion.PlayerBeta] = new TextureRegion(commonAtlas, 278, 218, 78, 79);
-            textureRegionCollection[(int)CommonRegion.PlayerOneFlip] = new TextureRegion(commonAtlas, 78, 418, 78, 79);
-            textureRegionCollection[(int)CommonRegion.PlayerOne] = new TextureRegion(commonAtlas, 278, 318, 78, 79);
+            textureRegionCollection[(int)CommonRegion.Blank] = new TextureRegion(commonAtlas, 557, 212, 1, 1);
+            textureRegionCollection[(int)CommonRegion.Check] = new TextureRegion(commonAtlas, 0, 149, 104, 69);
+            textureRegionCollection[(int)CommonRegion.YesSelect] = new TextureRegion(commonAtlas, 104, 149, 40, 21);
+            textureRegionCollection[(int)CommonRegion.Yes] = new TextureRegion(commonAtlas, 104, 170, 40, 21);
+            textureRegionCollection[(int)CommonRegion.PauseBackboard] = new TextureRegion(commonAtlas, 361, 0, 425, 383);
+            textureRegionCollection[(int)CommonRegion.NoSelect] = new TextureRegion(commonAtlas, 144, 149, 55, 24);
+            textureRegionCollection[(int)CommonRegion.No] = new TextureRegion(commonAtlas, 144, 173, 55, 24);
+            textureRegionCollection[(int)CommonRegion.OptionsOutline] = new TextureRegion(commonAtlas, 78, 218, 100, 100);
+            textureRegionCollection[(int)CommonRegion.OptionsGoblin] = new TextureRegion(commonAtlas, 178, 218, 100, 100);
+            textureRegionCollection[(int)CommonRegion.ExitOutline] = new TextureRegion(commonAtlas, 78, 318, 100, 100);
+            textureRegionCollection[(int)CommonRegion.ExitGoblin] = new TextureRegion(commonAtlas, 178, 318, 100, 100);
+            textureRegionCollection[(int)CommonRegion.ResumeP1] = new TextureRegion(commonAtlas, 361, 383, 100, 100);
+            textureRegionCollection[(int)CommonRegion.ResumeP2] = new TextureRegion(commonAtlas, 461, 383, 100, 100);
+            textureRegionCollection[(int)CommonRegion.ResumeP3] = new TextureRegion(commonAtlas, 561, 383, 100, 100);
+            textureRegionCollection[(int)CommonRegion.ResumeP4] = new TextureRegion(commonAtlas, 661, 383, 100, 100);
+            textureRegionCollection[(int)CommonRegion.P4_Icon] = new TextureRegion(commonAtlas, 0, 362, 78, 79);
+            textureRegionCollection[(int)CommonRegion.P3_Icon] = new TextureRegion(commonAtlas, 278, 218, 78, 79);
+            textureRegionCollection[(int)CommonRegion.P2_Icon] = new TextureRegion(commonAtlas, 78, 418, 78, 79);
+            textureRegionCollection[(int)CommonRegion.P1_Icon] = new TextureRegion(commonAtlas, 278, 318, 78, 79);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Content;
 using HeroesOfHat.UI.Billboarding;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Users.Input;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 namespace HeroesOfHat.UI
 {

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using HeroesOfHat.UI.Billboarding;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Scenes;
-using HeroesOfHat.Settings;
-using HeroesOfHat.Extensions;
 using HeroesOfHat.Entity;
 using HeroesOfHat.Entity.Characters;
 

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 namespace HeroesOfHat.UI
 {

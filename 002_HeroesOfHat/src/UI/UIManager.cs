@@ -2,11 +2,10 @@ namespace HeroesOfHat.UI
 {
     using HeroesOfHat.Camera;
     using HeroesOfHat.Entity.Characters;
-    using HeroesOfHat.Entity.Collectables;
     using HeroesOfHat.Entity.Hats;
     using HeroesOfHat.Scenes;
     using HeroesOfHat.Users;
-    using HeroesOfHat.Utility.HoHConstants;
+    using static HeroesOfHat.Utility.HoHConstants;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using System;

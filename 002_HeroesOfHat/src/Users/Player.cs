@@ -6,7 +6,7 @@ namespace HeroesOfHat.Users
     using HeroesOfHat.Users.Input;
     using HeroesOfHat.StateManagement;
 
-    using HeroesOfHat.Utility.HoHConstants;
+    using static HeroesOfHat.Utility.HoHConstants;
     
     /// <summary>
     /// One Player per controller slot, kept in a static table indexed by PlayerIndex and updated

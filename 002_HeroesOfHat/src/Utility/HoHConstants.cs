@@ -102,6 +102,8 @@ namespace HeroesOfHat.Utility
             internal static float MUSIC_VOLUME = .3f;
 
             internal static bool H4X0RZ;
+
+            internal enum Textures { Splash_Background, SwordHolder, SwordBlade, SwordHandle }
         }
 
         //Dragon

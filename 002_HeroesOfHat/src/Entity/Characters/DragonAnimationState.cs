@@ -26,6 +26,7 @@ namespace HeroesOfHat.Entity.Characters
         Die,
         TailSwipe,
         TakeOff,
-        Idle
+        Idle,
+        Null
     }
 }

@@ -5,7 +5,7 @@ using XNAnimation;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using XNAnimation.Effects;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 namespace HeroesOfHat.Entity.Characters
 {

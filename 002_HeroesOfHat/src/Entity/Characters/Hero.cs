@@ -10,17 +10,14 @@ using HeroesOfHat.Entity.Characters.Enemies;
 using HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Hats;
-using HeroesOfHat.Graphics;
 using HeroesOfHat.Users;
 using Microsoft.Xna.Framework.Input;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.VisualEffects;
-using HeroesOfHat.Entity.InternalPhysics;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.UI;
 using HeroesOfHat.UI.Billboarding;
 using XNAnimation;
-using HeroesOfHat.VisualEffects.Effects;
 using HeroesOfHat.Audio;
 using HeroesOfHat.Entity.Platforms;
 

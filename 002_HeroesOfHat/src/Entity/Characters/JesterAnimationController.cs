@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using XNAnimation;
 using XNAnimation.Controllers;
 using HeroesOfHat.Entity;
-using HeroesOfHat.Settings;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Characters.Enemies;
 

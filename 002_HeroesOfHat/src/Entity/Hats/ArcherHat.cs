@@ -2,7 +2,7 @@ using System;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.StatusEffects;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.VisualEffects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;

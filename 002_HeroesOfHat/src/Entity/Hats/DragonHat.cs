@@ -1,7 +1,6 @@
 using HeroesOfHat.Audio;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Projectiles;
-using HeroesOfHat.Entity.Projectiles.Traps;
 using HeroesOfHat.StatusEffects;
 using HeroesOfHat.Users.Input;
 using Microsoft.Xna.Framework;

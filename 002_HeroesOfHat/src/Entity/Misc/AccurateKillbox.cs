@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Triggers;
-using HeroesOfHat.Entity.MobAbilities;
-using HeroesOfHat.Entity.Hat;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.StatusEffects;

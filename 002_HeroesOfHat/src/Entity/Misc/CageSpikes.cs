@@ -5,8 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Entity.Emitters;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Utility;
 
 using Microsoft.Xna.Framework.GamerServices;

@@ -10,7 +10,6 @@ using HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.Levels;
 using HeroesOfHat.StatusEffects;
-using HeroesOfHat.Entity.Physics;
 
 namespace HeroesOfHat.Entity.Misc
 {

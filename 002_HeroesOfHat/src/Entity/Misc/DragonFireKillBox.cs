@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Triggers;
-using HeroesOfHat.Entity.MobAbilities;
-using HeroesOfHat.Entity.Hat;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.Entity.Characters;
 namespace HeroesOfHat.Entity.Misc

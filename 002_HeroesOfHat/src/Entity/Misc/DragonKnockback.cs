@@ -5,7 +5,7 @@ using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.StatusEffects;
 using HeroesOfHat.Entity.Characters.Enemies;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 namespace HeroesOfHat.Entity.Misc
 {
@@ -46,9 +46,9 @@ namespace HeroesOfHat.Entity.Misc
             {
                 Hero hero = other as Hero;
 
-                // Heroes whose Push resistance is Helpful_Heroic rank or higher are immune to both
+                // Heroes whose Push resistance is Heroic_Puzzle rank or higher are immune to both
                 // the push and the damage.
-                if (hero != null && hero.StatusEffects.GetRank(StatusEffectType.Push) < (int)StatusEffectRank.Helpful_Heroic)
+                if (hero != null && hero.StatusEffects.GetRank(StatusEffectType.Push) < (int)StatusEffectRank.Heroic_Puzzle)
                 {
                     // Pushes the hero away from the zone's centre at 8 units per second. When the
                     // X positions are equal, the hero is pushed toward negative X.

@@ -3,17 +3,13 @@ using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using CustomModelAnimationWindows;
 
-using HeroesOfHat.Graphics;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Triggers;
-using HeroesOfHat.Entity.Emitters;
 using HeroesOfHat.Utility;
 using XNAnimation;
 using XNAnimation.Effects;
 using XNAnimation.Controllers;
-using XNAnimation.Pipeline;
 using HeroesOfHat.Entity.Misc;
 using HeroesOfHat.Audio;
 

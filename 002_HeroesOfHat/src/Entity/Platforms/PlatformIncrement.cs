@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Levels;
-using HeroesOfHat.Graphics;
 using System.Linq;
 using Microsoft.Xna.Framework.Input;
 using HeroesOfHat.Entity.Triggers;

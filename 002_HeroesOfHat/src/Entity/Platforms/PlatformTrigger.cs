@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Entity;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Projectiles;
-using HeroesOfHat.Entity.Props;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Physics;
 using HeroesOfHat.Users.Input;
 
 namespace HeroesOfHat.Entity.Platforms

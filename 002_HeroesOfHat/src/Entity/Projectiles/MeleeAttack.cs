@@ -8,11 +8,9 @@ using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Characters.Enemies;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Platforms;
-using HeroesOfHat.Graphics;
 using HeroesOfHat.Users;
 using Microsoft.Xna.Framework.Input;
 using HeroesOfHat.VisualEffects;
-using HeroesOfHat.VisualEffects.Effects;
 
 namespace HeroesOfHat.Entity.Projectiles
 {

@@ -5,14 +5,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Entity.Levels.Tiles;
-using HeroesOfHat.Entity.Routes;
 using HeroesOfHat.Entity.Platforms;
 using HeroesOfHat.Scenes;
 using HeroesOfHat.Utility;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Entity.Misc;
-using HeroesOfHat.Entity.Characters.Bosses;
 using HeroesOfHat.StatusEffects;
 using HeroesOfHat.Entity.Projectiles.Hero_Specific;
 

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Entity.Levels.Tiles;
-using HeroesOfHat.Entity.Routes;
 using HeroesOfHat.Entity.Platforms;
 using HeroesOfHat.Scenes;
 using HeroesOfHat.Utility;

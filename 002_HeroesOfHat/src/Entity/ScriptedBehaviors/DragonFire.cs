@@ -5,7 +5,7 @@ using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.Scenes;
 using HeroesOfHat.StatusEffects;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using Microsoft.Xna.Framework;
 
 namespace HeroesOfHat.Entity.ScriptedBehaviors

@@ -7,7 +7,6 @@ namespace HeroesOfHat.Entity.Triggers
     using HeroesOfHat.Levels;
     using HeroesOfHat.Entity.Projectiles;
     using HeroesOfHat.Entity.Characters;
-    using HeroesOfHat.PhysicsManagement;
     using HeroesOfHat.Audio;
 
     /// <summary>

@@ -1,7 +1,6 @@
 namespace HeroesOfHat.Entity.Triggers
 {
     using HeroesOfHat.Entity.Characters;
-    using HeroesOfHat.Entity.Characters.Bosses;
     using HeroesOfHat.Entity.Characters.Enemies;
     using HeroesOfHat.Entity.Misc;
     using HeroesOfHat.Entity.Platforms;

@@ -6,10 +6,8 @@ using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Audio;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using CustomModelAnimation;
-using HeroesOfHat.Graphics;
-using HeroesOfHat.Input;
 
 namespace HeroesOfHat.Entity.Triggers
 {

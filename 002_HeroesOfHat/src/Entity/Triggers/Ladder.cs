@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using HeroesOfHat.Physics;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Levels;
-using HeroesOfHat.LuaCore;
-using HeroesOfHat.Input;
 
 namespace HeroesOfHat.Entity.Triggers
 {
@@ -70,7 +67,7 @@ namespace HeroesOfHat.Entity.Triggers
                 //add the movement handler
                 if (!player.InfoBillboard.IsActive)
                 {
-                    if (player.InfoBillboard.CurrentType == UI.BillboardType.IMAGE_BILLBOARD)
+                    if (player.InfoBillboard.CurrentType == UI.HeroAtlasRegion.Tap_A)
                     {
                         player.InfoBillboard.IsActive = true;
                     }
@@ -114,7 +111,7 @@ namespace HeroesOfHat.Entity.Triggers
                 player.physicsGroup = PhysicsGroup.Free;
                 player.MovementHandler.Remove(this.heroMovementHandler);
                 player.ControlHandler.Remove(this.heroControlHandler);
-                if (player.InfoBillboard.IsActive && player.InfoBillboard.CurrentType == UI.BillboardType.IMAGE_BILLBOARD)
+                if (player.InfoBillboard.IsActive && player.InfoBillboard.CurrentType == UI.HeroAtlasRegion.Tap_A)
                 {
                     player.InfoBillboard.IsActive = false;
                 }
@@ -153,7 +150,7 @@ namespace HeroesOfHat.Entity.Triggers
                 hero.physicsGroup = PhysicsGroup.Free;
                 hero.MovementHandler.Remove(this.heroMovementHandler);
                 hero.ControlHandler.Remove(this.heroControlHandler);
-                if (hero.InfoBillboard.IsActive && hero.InfoBillboard.CurrentType == UI.BillboardType.IMAGE_BILLBOARD)
+                if (hero.InfoBillboard.IsActive && hero.InfoBillboard.CurrentType == UI.HeroAtlasRegion.Tap_A)
                 {
                     hero.InfoBillboard.IsActive = false;
                 }
@@ -211,7 +208,7 @@ namespace HeroesOfHat.Entity.Triggers
                     //add a button billboard
                     if (!hero.InfoBillboard.IsActive)
                     {
-                        if (hero.InfoBillboard.CurrentType == UI.BillboardType.IMAGE_BILLBOARD)
+                        if (hero.InfoBillboard.CurrentType == UI.HeroAtlasRegion.Tap_A)
                         {
                             hero.InfoBillboard.IsActive = true;
                         }
@@ -258,7 +255,7 @@ namespace HeroesOfHat.Entity.Triggers
                 else
                 {
                     //remove the button billboard
-                    if (hero.InfoBillboard.IsActive && hero.InfoBillboard.CurrentType == UI.BillboardType.IMAGE_BILLBOARD)
+                    if (hero.InfoBillboard.IsActive && hero.InfoBillboard.CurrentType == UI.HeroAtlasRegion.Tap_A)
                     {
                         hero.InfoBillboard.IsActive = false;
                     }

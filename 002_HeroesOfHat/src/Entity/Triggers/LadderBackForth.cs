@@ -99,7 +99,7 @@ namespace HeroesOfHat.Entity.Triggers
                 // tap prompt and shown only if that swap succeeds.
                 if (!target.InfoBillboard.IsActive)
                 {
-                    if (target.InfoBillboard.CurrentType == BillboardType.TutorialBillboard)
+                    if (target.InfoBillboard.CurrentType == HeroAtlasRegion.Tap_A)
                     {
                         target.InfoBillboard.IsActive = true;
                     }
@@ -131,7 +131,7 @@ namespace HeroesOfHat.Entity.Triggers
                 target.physicsGroup = PhysicsGroup.Free;
                 target.MovementHandler.Remove(heroMovementHandler);
                 target.ControlHandler.Remove(heroControlHandler);
-                if (target.InfoBillboard.IsActive && target.InfoBillboard.CurrentType == BillboardType.TutorialBillboard)
+                if (target.InfoBillboard.IsActive && target.InfoBillboard.CurrentType == HeroAtlasRegion.Tap_A)
                 {
                     target.InfoBillboard.IsActive = false;
                 }
@@ -161,7 +161,7 @@ namespace HeroesOfHat.Entity.Triggers
                 hero.physicsGroup = PhysicsGroup.Free;
                 hero.MovementHandler.Remove(heroMovementHandler);
                 hero.ControlHandler.Remove(heroControlHandler);
-                if (hero.InfoBillboard.IsActive && hero.InfoBillboard.CurrentType == BillboardType.TutorialBillboard)
+                if (hero.InfoBillboard.IsActive && hero.InfoBillboard.CurrentType == HeroAtlasRegion.Tap_A)
                 {
                     hero.InfoBillboard.IsActive = false;
                 }
@@ -244,7 +244,7 @@ namespace HeroesOfHat.Entity.Triggers
                 {
                     if (!hero.InfoBillboard.IsActive)
                     {
-                        if (hero.InfoBillboard.CurrentType == BillboardType.TutorialBillboard)
+                        if (hero.InfoBillboard.CurrentType == HeroAtlasRegion.Tap_A)
                         {
                             hero.InfoBillboard.IsActive = true;
                         }
@@ -289,7 +289,7 @@ namespace HeroesOfHat.Entity.Triggers
                 }
                 else
                 {
-                    if (hero.InfoBillboard.IsActive && hero.InfoBillboard.CurrentType == BillboardType.TutorialBillboard)
+                    if (hero.InfoBillboard.IsActive && hero.InfoBillboard.CurrentType == HeroAtlasRegion.Tap_A)
                     {
                         hero.InfoBillboard.IsActive = false;
                     }

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Levels;
-using HeroesOfHat.Entity.Emitters;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users;
 

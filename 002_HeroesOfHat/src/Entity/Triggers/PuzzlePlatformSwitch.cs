@@ -4,10 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Entity.Mobs;
-using HeroesOfHat.Entity.MobAbilities;
 using HeroesOfHat.Entity.Projectiles;
-using HeroesOfHat.Entity.Hat;
 using HeroesOfHat.Entity.Projectiles.Hero_Specific;
 
 

@@ -8,7 +8,6 @@ using HeroesOfHat.Entity.Hats;
 using HeroesOfHat.StatusEffects;
 using HeroesOfHat.Levels;
 using HeroesOfHat.UI;
-using HeroesOfHat.UI.Lobby;
 using HeroesOfHat.VisualEffects;
 
 namespace HeroesOfHat.Entity.Triggers

@@ -7,9 +7,6 @@ using HeroesOfHat.Users;
 using HeroesOfHat.Levels;
 using System.IO;
 using HeroesOfHat.Audio;
-using HeroesOfHat.Users.Controllers;
-using HeroesOfHat.BHV.Interface;
-using HeroesOfHat.BHV.Composite;
 
 namespace HeroesOfHat.Scenes.Levels
 {
@@ -36,11 +33,11 @@ namespace HeroesOfHat.Scenes.Levels
             AudioManager.PlayMusic(AudioManager.BOSS_LEVEL_MUSIC);
 
             // Loads the level spawned into WorldManager.
-            DirectoryInfo dir = new DirectoryInfo(Content.RootDirectory + "\\LevelContent");
+            DirectoryInfo dir = new DirectoryInfo(Path.Combine(Content.RootDirectory, "LevelContent"));
 
             if (!dir.Exists)
                 throw new DirectoryNotFoundException();
-            LevelLoader.Load(dir.FullName + "\\BossLevel.scene", this);
+            LevelLoader.Load(Path.Combine(dir.FullName, "BossLevel.scene"), this);
 
             // The model is loaded and its result is discarded, so later loads of this asset name
             // come from the content cache.

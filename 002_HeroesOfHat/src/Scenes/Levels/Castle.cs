@@ -4,13 +4,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using HeroesOfHat.Entity;
-using HeroesOfHat.Scenes.Levels.Dialog;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.UI.Atlas;
 using HeroesOfHat.Users;
 using HeroesOfHat.Levels;
-using HeroesOfHat.WorldStuffs;
-using HeroesOfHat.Scenes.Levels.Dialog.Boss;
 
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Audio;
@@ -32,11 +29,11 @@ namespace HeroesOfHat.Scenes.Levels
             AudioManager.PlayMusic(AudioManager.BOSS_LEVEL_MUSIC);
             // The scene path is built with Windows backslashes under the content root, and loading
             // fails early if the folder is missing.
-            DirectoryInfo directory = new DirectoryInfo(Content.RootDirectory + "\\LevelContent");
+            DirectoryInfo directory = new DirectoryInfo(Path.Combine(Content.RootDirectory, "LevelContent"));
             if (!directory.Exists) {
                 throw new DirectoryNotFoundException();
             }
-            LevelLoader.Load(directory.FullName + "\\Castle.scene", this);
+            LevelLoader.Load(Path.Combine(directory.FullName, "Castle.scene"), this);
             LevelAtlas = new CastleAtlas(Content);
 
             // Adds a billboard trigger after the scene file has loaded, with its billboard shown

@@ -1,15 +1,10 @@
 using HeroesOfHat.Audio;
 using HeroesOfHat.Camera;
-using HeroesOfHat.Gameplay.ScriptedBehaviors;
 using HeroesOfHat.Entity;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Characters.Enemies;
 using HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies;
-using HeroesOfHat.Entity.Bricks;
-using HeroesOfHat.Entity.Foliage;
-using HeroesOfHat.Entity.Hats.Structs;
 using HeroesOfHat.Entity.Platforms;
-using HeroesOfHat.Entity.Structures;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Levels;
 using HeroesOfHat.StateManagement;
@@ -17,12 +12,11 @@ using HeroesOfHat.Users;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using EasyPak;
-using HeroesOfHat.Entity.Platforms.ScriptedPlatforms;
 using HeroesOfHat.UI;
 using System.IO;
 using HeroesOfHat.UI.Atlas;
 using HeroesOfHat.UI.Billboarding;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Entity.Hats;
 
 namespace HeroesOfHat.Scenes.Levels
@@ -48,14 +42,14 @@ namespace HeroesOfHat.Scenes.Levels
             
             // Level files are read from disk beside the content root, not from the pak, so the
             // folder must exist or loading throws.
-            DirectoryInfo directory = new DirectoryInfo(Content.RootDirectory + "\\LevelContent");
+            DirectoryInfo directory = new DirectoryInfo(Path.Combine(Content.RootDirectory, "LevelContent"));
 
             if (!directory.Exists)
             {
                 throw new DirectoryNotFoundException();
             }
 
-            LevelLoader.Load(directory.FullName + "\\Cave.scene", this);
+            LevelLoader.Load(Path.Combine(directory.FullName, "Cave.scene"), this);
 
             // Set after the scene loads; the billboard indices 0 to 2 below refer to entries in
             // this atlas.

@@ -2,16 +2,10 @@ using System.IO;
 using HeroesOfHat.Audio;
 using HeroesOfHat.Entity;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Entity.Interactables;
-using HeroesOfHat.Entity.Weaponry;
-using HeroesOfHat.GamerGames.XBLDataManagement;
-using HeroesOfHat.GamerGames.XBLUI;
-using HeroesOfHat.json;
 using HeroesOfHat.Levels;
 using HeroesOfHat.ParticleSystem;
 using HeroesOfHat.UI;
 using HeroesOfHat.UI.Atlas;
-using HeroesOfHat.UI.Button;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -47,12 +41,12 @@ namespace HeroesOfHat.Scenes.Levels
 
 
             // Load the level
-            DirectoryInfo dirInfo = new DirectoryInfo(this.Content.RootDirectory + @"\LevelContent");
+            DirectoryInfo dirInfo = new DirectoryInfo(Path.Combine(this.Content.RootDirectory, "LevelContent"));
             if (!dirInfo.Exists)
             {
                 throw new DirectoryNotFoundException();
             }
-            LevelLoader.Load(dirInfo.FullName + @"\DemoLevel.scene", this);
+            LevelLoader.Load(Path.Combine(dirInfo.FullName, "DemoLevel.scene"), this);
 
 
             // A 4 by 4 burnt patch at (-50, 0.1, 0), made active at once.

@@ -12,10 +12,8 @@ using System.IO;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users;
 using XNAnimation.Controllers;
-using HeroesOfHat.Properties;
 using HeroesOfHat.Audio;
 using HeroesOfHat.Entity.Triggers;
-using HeroesOfHat.Effects;
 using HeroesOfHat.Entity.Platforms;
 using HeroesOfHat.UI.Billboarding;
 
@@ -40,14 +38,14 @@ namespace HeroesOfHat.Scenes.Levels
             AudioManager.PlayMusic(AudioManager.FOREST_MUSIC);
 
             // -=| Loads Level |=-
-            DirectoryInfo pathToLevelFile = new DirectoryInfo(Content.RootDirectory + "\\LevelContent");
+            DirectoryInfo pathToLevelFile = new DirectoryInfo(Path.Combine(Content.RootDirectory, "LevelContent"));
             // A missing LevelContent folder stops the load with an exception instead of loading an
             // empty level.
             if (!pathToLevelFile.Exists)
             {
                 throw new DirectoryNotFoundException();
             }
-            LevelLoader.Load(pathToLevelFile.FullName + "\\ForestOne.scene", this);
+            LevelLoader.Load(Path.Combine(pathToLevelFile.FullName, "ForestOne.scene"), this);
 
             // -=| Atlases |=-
             LevelAtlas = new ForestOneAtlas(Content);

@@ -1,9 +1,7 @@
 using System.IO;
 using HeroesOfHat.Audio;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Entity.Interactables;
 using HeroesOfHat.Entity.Triggers;
-using HeroesOfHat.Entity.Weaponry;
 using HeroesOfHat.Levels;
 using HeroesOfHat.ParticleSystem;
 using HeroesOfHat.StateManagement;
@@ -37,14 +35,14 @@ namespace HeroesOfHat.Scenes.Levels
             AudioManager.PlayMusic(AudioManager.FOREST_MUSIC);
 
             // Load the level
-            DirectoryInfo dirInfo = new DirectoryInfo(this.Content.RootDirectory + @"\LevelContent");
+            DirectoryInfo dirInfo = new DirectoryInfo(Path.Combine(this.Content.RootDirectory, "LevelContent"));
             // The level file is read from a LevelContent folder under the content root, and
             // loading stops with an exception if that folder is absent.
             if (!dirInfo.Exists)
             {
                 throw new DirectoryNotFoundException();
             }
-            LevelLoader.Load(dirInfo.FullName + @"\ForestTwo.scene", this);
+            LevelLoader.Load(Path.Combine(dirInfo.FullName, "ForestTwo.scene"), this);
 
 
             // Fog is switched off for this level, but its colour and its 50 to 1200 range are

@@ -1,9 +1,6 @@
-using HeroesOfHat.Editor;
 using HeroesOfHat.Entity;
-using HeroesOfHat.Entity.Resources;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Levels;
-using HeroesOfHat.Scenes.GamePlay;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.UI.Atlas;
 using HeroesOfHat.Users;
@@ -30,14 +27,14 @@ namespace HeroesOfHat.Scenes.Levels
 
             // The level folder is checked up front so a missing install fails here with a clear
             // exception rather than inside the loader.
-            DirectoryInfo d = new DirectoryInfo(Content.RootDirectory + @"\LevelContent");
+            DirectoryInfo d = new DirectoryInfo(Path.Combine(Content.RootDirectory, "LevelContent"));
             if (!d.Exists)
             {
                 throw new DirectoryNotFoundException();
             }
 
 
-            LevelLoader.Load(d.FullName + "\\NewSwampOne.scene", this);
+            LevelLoader.Load(Path.Combine(d.FullName, "NewSwampOne.scene"), this);
 
 
             WorldManager.FogEnabled = true;

@@ -1,9 +1,6 @@
-using HeroesOfHat.Editor;
 using HeroesOfHat.Entity;
-using HeroesOfHat.Entity.Resources;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Levels;
-using HeroesOfHat.Scenes.GamePlay;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.UI.Atlas;
 using HeroesOfHat.UI.Billboarding;
@@ -31,7 +28,7 @@ namespace HeroesOfHat.Scenes.Levels
 
             // Level files are read from disk under the content root, not through the content
             // pipeline, so the folder must ship beside the built content.
-            DirectoryInfo d = new DirectoryInfo(Content.RootDirectory + @"\LevelContent");
+            DirectoryInfo d = new DirectoryInfo(Path.Combine(Content.RootDirectory, "LevelContent"));
             if (!d.Exists)
             {
                 throw new DirectoryNotFoundException();
@@ -40,7 +37,7 @@ namespace HeroesOfHat.Scenes.Levels
 
             // The scene is loaded after base.LoadContent so the WorldManager it fills already
             // exists.
-            LevelLoader.Load(d.FullName + "\\SwampTwo.scene", this);
+            LevelLoader.Load(Path.Combine(d.FullName, "SwampTwo.scene"), this);
 
 
             // This level reuses the forest atlas rather than a swamp one.

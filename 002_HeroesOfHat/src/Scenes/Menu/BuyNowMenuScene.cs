@@ -69,7 +69,7 @@ namespace HeroesOfHat.Scenes.Menu
                 {
                     // This relies on the per-player text regions being consecutive in
                     // CommonRegion, starting at Player1Text.
-                    int i = (int)CommonRegion.Player1Text + controllingPlayer.playerIntIndex;
+                    int i = (int)CommonRegion.P1_Icon + controllingPlayer.playerIntIndex;
                     TextureRegion playerText = sceneManager.CommonAtlas.GetRegion((CommonRegion)i);
                     playerText.Draw(spriteBatch, new Vector2(menuEntry.Position.X - 80, menuEntry.Position.Y - (float)playerText.Width * .25f), 0.5f);
                 }

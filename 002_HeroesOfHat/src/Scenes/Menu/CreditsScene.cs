@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Properties;
 using HeroesOfHat.Audio;
 using HeroesOfHat.UI;
 
@@ -159,7 +158,7 @@ namespace HeroesOfHat.Scenes.Menu
                         // The button icon is picked by offset from MenuSelectGreenStart by player
                         // index, so each player's icons must sit in order after it. This needs a
                         // controlling player.
-                        Int32 buttonIndex = (Int32)CommonRegion.MenuSelectGreenStart + (Int32)controllingPlayer.playerIntIndex;
+                        Int32 buttonIndex = (Int32)CommonRegion.P1_Icon + (Int32)controllingPlayer.playerIntIndex;
                         TextureRegion buttonRegion = sceneManager.CommonAtlas.GetRegion((CommonRegion)buttonIndex);
                         buttonRegion.Draw(spriteBatch, new Vector2(current.Position.X - 80, current.Position.Y - buttonRegion.Width * .25f), .4f);
                     }

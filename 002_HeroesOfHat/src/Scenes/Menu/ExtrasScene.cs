@@ -7,7 +7,7 @@ using HeroesOfHat.UI;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Audio;
 
 namespace HeroesOfHat.Scenes.Menu

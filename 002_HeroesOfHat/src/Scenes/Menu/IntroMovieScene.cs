@@ -1,7 +1,7 @@
 using HeroesOfHat.Levels;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users.Input;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using HeroesOfHat.StateManagement;
+using static HeroesOfHat.StateManagement.GameState;
 using HeroesOfHat.Users;
 using HeroesOfHat.Scenes.Levels;
 using HeroesOfHat.Scenes.Menu;

@@ -1,5 +1,5 @@
 using System;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -14,7 +14,6 @@ using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Characters.Enemies;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Entity.Platforms;
-using HeroesOfHat.Graphics;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Users;
 using HeroesOfHat.VisualEffects;

@@ -1,15 +1,12 @@
 using System;
-using HeroesOfHat.GamerGames;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Scenes.Levels;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.UI;
-using HeroesOfHat.UI.Button;
-using HeroesOfHat.User_Profile;
 using HeroesOfHat.Users;
 using HeroesOfHat.Users.Input;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

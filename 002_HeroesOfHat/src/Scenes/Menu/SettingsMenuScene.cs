@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.UI;
 using HeroesOfHat.UI.Billboarding;
 using HeroesOfHat.Audio;
@@ -168,9 +168,9 @@ namespace  HeroesOfHat.Scenes.Menu
                 
                 if (entry.IsHighlighted)
                 {
-                    // Picks the highlight marker for the controlling player: CommonRegion.One plus
+                    // Picks the highlight marker for the controlling player: CommonRegion.P1_Icon plus
                     // the player index.
-                    int textureIndex = (int)CommonRegion.One;
+                    int textureIndex = (int)CommonRegion.P1_Icon;
                     textureIndex += controllingPlayer.playerIntIndex;
                     TextureRegion region = sceneManager.CommonAtlas.GetRegion((CommonRegion)textureIndex);
                     region.Draw(sb, new Vector2(entry.Position.X-80, entry.Position.Y-(region.Width*.25f)), .50f);

@@ -9,7 +9,7 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using HeroesOfHat.Entity;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 // Namespace for the game scenes such as main scene, level scene, load scene, options scene, etc...
 namespace HeroesOfHat.Scenes.Menu

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using HeroesOfHat.StateManagement;
-using HeroesOfHat.StateManagement.GameState;
+using static HeroesOfHat.StateManagement.GameState;
 using HeroesOfHat.Users;
 using HeroesOfHat.Users.Input;
 using HeroesOfHat.UI;

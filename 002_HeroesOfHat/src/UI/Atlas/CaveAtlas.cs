@@ -25,9 +25,9 @@ namespace HeroesOfHat.UI.Atlas
         /// </summary>
         protected override void generateRegions()
         {
-            // Slots are indexed by the ForestOneRegion values, so the enum order must match these
+            // Slots are indexed by the CaveRegion values, so the enum order must match these
             // assignments.
-            textureRegionCollection[(int)ForestOneRegion.ForestOne] = new UVTextureRegion(
+            textureRegionCollection[(int)CaveRegion.DragonGlide] = new UVTextureRegion(
                     this.Atlas,
                     0,
                     0,
@@ -36,7 +36,7 @@ namespace HeroesOfHat.UI.Atlas
                     12f
                 );
 
-            textureRegionCollection[(int)ForestOneRegion.ForestTwo] = new UVTextureRegion(
+            textureRegionCollection[(int)CaveRegion.Key_Platform] = new UVTextureRegion(
                     this.Atlas,
                     0,
                     116,
@@ -45,7 +45,7 @@ namespace HeroesOfHat.UI.Atlas
                     12f
                 );
 
-            textureRegionCollection[(int)ForestOneRegion.Edessa] = new UVTextureRegion(
+            textureRegionCollection[(int)CaveRegion.Key_Bomb] = new UVTextureRegion(
                     this.Atlas,
                     0,
                     250,
@@ -57,7 +57,7 @@ namespace HeroesOfHat.UI.Atlas
 
         /// <param name="region"> Type of decoration to use for a specific level </param>
         /// <returns> The texture region </returns>
-        public UVTextureRegion GetRegion(ForestOneRegion region)
+        public UVTextureRegion GetRegion(CaveRegion region)
         {
             // Returns the same region object on every call, so callers share it.
             return textureRegionCollection[(int)region];

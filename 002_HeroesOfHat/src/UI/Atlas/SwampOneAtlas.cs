@@ -21,13 +21,13 @@ namespace  HeroesOfHat.UI.Atlas
         /// </summary>
         protected override void generateRegions()
         {
-            textureRegionCollection[(int)SwampOneRegion.Left] = new UVTextureRegion(Atlas, 0, 00, 369, 137, 10.0f);
-            textureRegionCollection[(int)SwampOneRegion.Right] = new UVTextureRegion(Atlas, 0, 137, 441, 169, 12.0f);
-            textureRegionCollection[(int)SwampOneRegion.Middle] = new UVTextureRegion(Atlas, 0, 306, 364, 151, 12.0f);
-            // Starts at 457, the sum 306 + 151, so it sits directly under the Middle strip.
-            textureRegionCollection[(int)SwampOneRegion.Bottomleft] = new UVTextureRegion(Atlas, 00, 457, 362, 116, 10.0f);
+            textureRegionCollection[(int)SwampOneRegion.Jester_Archer] = new UVTextureRegion(Atlas, 0, 00, 369, 137, 10.0f);
+            textureRegionCollection[(int)SwampOneRegion.Jester_Jump] = new UVTextureRegion(Atlas, 0, 137, 441, 169, 12.0f);
+            textureRegionCollection[(int)SwampOneRegion.Jester_Throw] = new UVTextureRegion(Atlas, 0, 306, 364, 151, 12.0f);
+            // Starts at 457, the sum 306 + 151, so it sits directly under the Jester_Throw strip.
+            textureRegionCollection[(int)SwampOneRegion.Jester_Detonate] = new UVTextureRegion(Atlas, 00, 457, 362, 116, 10.0f);
             // The last slot covers the whole texture.
-            textureRegionCollection[(int)SwampOneRegion.Atlas] = new UVTextureRegion(Atlas);
+            textureRegionCollection[(int)SwampOneRegion.None] = new UVTextureRegion(Atlas);
         }
     } 
 }

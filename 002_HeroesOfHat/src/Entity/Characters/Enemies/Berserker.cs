@@ -4,7 +4,7 @@ using HeroesOfHat.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using XNAnimation;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Entity.Projectiles;
 using XNAnimation.Effects;
 using HeroesOfHat.Utility;

@@ -382,7 +382,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                     {
                         // Heroes already carrying a push effect of rank 2 or more are left alone,
                         // so this knockback does not stack on a strong one.
-                        if (h.StatusEffects.GetRank(StatusEffects.StatusEffectType.Push) < 2)
+                        if (h.StatusEffects.GetRank(HeroesOfHat.StatusEffects.StatusEffectType.Push) < 2)
                         {
                             float magnitude;
                             // Pushes each hero away from the dragon: +10 when the hero is to its
@@ -396,7 +396,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                                 magnitude = -10f;
                             }
 
-                            StatusEffects.LogicalStatusEffect knockBackEffect = StatusEffects.LogicalStatusEffect.KnockBack(StatusEffects.StatusEffectRank.Harmful_Villanous, magnitude, 2f);
+                            HeroesOfHat.StatusEffects.LogicalStatusEffect knockBackEffect = HeroesOfHat.StatusEffects.LogicalStatusEffect.KnockBack(HeroesOfHat.StatusEffects.StatusEffectRank.Harmful_Villanous, magnitude, 2f);
                             h.StatusEffects.AddEffect(ref knockBackEffect);
                         }
                     }
@@ -1170,7 +1170,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
 
             MeleeAttack att = (MeleeAttack)WorldManager.MeleeAttackPool.Acquire(
                 absPos, attRot, attSca, this, attDir, 0.2f, gameTime);
-            StatusEffects.LogicalStatusEffect stun = StatusEffects.LogicalStatusEffect.TailStun(StatusEffects.StatusEffectRank.Harmful_Villanous, 2f);
+            HeroesOfHat.StatusEffects.LogicalStatusEffect stun = HeroesOfHat.StatusEffects.LogicalStatusEffect.TailStun(HeroesOfHat.StatusEffects.StatusEffectRank.Harmful_Villanous, 2f);
             att.SetValues(10f, attDir, stun);
             WorldManager.AddEntity(att);
         }
@@ -1241,7 +1241,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                 absPos, attRot, attSca, this, attDir, 1f, gameTime);
 
             float magnitude = this.Facing == FacingDirection.Left ? -10f : 10f;
-            StatusEffects.LogicalStatusEffect catapult = StatusEffects.LogicalStatusEffect.KnockBack(StatusEffects.StatusEffectRank.Harmful_Strong, magnitude, 0.7f);
+            HeroesOfHat.StatusEffects.LogicalStatusEffect catapult = HeroesOfHat.StatusEffects.LogicalStatusEffect.KnockBack(HeroesOfHat.StatusEffects.StatusEffectRank.Harmful_Strong, magnitude, 0.7f);
             att.SetValues(0f, attDir, catapult);
             WorldManager.AddEntity(att);
         }

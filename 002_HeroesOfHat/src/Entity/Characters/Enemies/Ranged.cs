@@ -2,8 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using HeroesOfHat.Utility.HoHConstants;
-using HeroesOfHat.Entity.Watchers;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Levels;
 using HeroesOfHat.StatusEffects;
 using HeroesOfHat.Scenes;
@@ -11,10 +10,6 @@ using XNAnimation;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies;
 using HeroesOfHat.Entity.Projectiles.Hero_Specific;
-using HeroesOfHat.Entity.Characters.HeroMovement;
-using HeroesOfHat.Control;
-using HeroesOfHat.Profile;
-using HeroesOfHat.GUI.HUD;
 using HeroesOfHat.Audio;
 
 namespace HeroesOfHat.Entity.Characters.Enemies

@@ -4,12 +4,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using HeroesOfHat.StatusEffects;
-using HeroesOfHat.Entity.Cameras;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.Scenes;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 #endregion
 

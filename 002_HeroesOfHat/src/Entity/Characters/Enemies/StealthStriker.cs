@@ -1,8 +1,7 @@
 namespace HeroesOfHat.Entity.Characters.Enemies
 {
-    using HeroesOfHat.Interfaces;
     using HeroesOfHat.StatusEffects;
-    using HeroesOfHat.Utility.HoHConstants;
+    using static HeroesOfHat.Utility.HoHConstants;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
 

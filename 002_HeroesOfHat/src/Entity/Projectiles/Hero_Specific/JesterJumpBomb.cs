@@ -2,9 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using HeroesOfHat.Entity.Characters;
-using HeroesOfHat.Entity.Obstacles;
 using HeroesOfHat.Levels;
-using HeroesOfHat.InputHandling;
 using HeroesOfHat.StatusEffects;
 
 namespace HeroesOfHat.Entity.Projectiles.Hero_Specific

@@ -3,17 +3,10 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.StatusEffects;
 using HeroesOfHat.Entity;
-using HeroesOfHat.Entity.Physics;
-using HeroesOfHat.GUI.Visual;
-using HeroesOfHat.Entity.Watchers;
 using HeroesOfHat.Levels;
-using HeroesOfHat.Entity.Models;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Projectiles;
-using HeroesOfHat.Entity.Projectiles.Enemy_Specific;
-using HeroesOfHat.Entity.Characters.Allies.Mercenary;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Entity.Characters.HeroMovement;
 
 namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
 {

@@ -3,14 +3,11 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using XNAnimation;
-using HeroesOfHat.Entity.Physics;
 using HeroesOfHat.Entity.Projectiles;
-using Hats.Levels;
 using HeroesOfHat.Levels;
 using HeroesOfHat.StatusEffects;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Entity.Platforms;
-using HeroesOfHat.Gameplay;
 
 
 namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies

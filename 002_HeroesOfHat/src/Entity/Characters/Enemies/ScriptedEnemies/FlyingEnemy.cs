@@ -97,13 +97,13 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
                 {
                     // A hero who is already pushed gets no new knockback or damage, so contact on
                     // later frames does not stack.
-                    if (playerOther.StatusEffects.GetRank(StatusEffects.StatusEffectType.Push) < 1)
+                    if (playerOther.StatusEffects.GetRank(HeroesOfHat.StatusEffects.StatusEffectType.Push) < 1)
                     {
                         // Pushes the hero away from the enemy along X.
                         float knockBackForce = this.Position.X < playerOther.Position.X ? KNOCK_BACK_SPEED : -KNOCK_BACK_SPEED;
-                        StatusEffects.LogicalStatusEffect lse =
-                            StatusEffects.LogicalStatusEffect.KnockBack(
-                                StatusEffects.StatusEffectRank.Harmful_Weak,
+                        HeroesOfHat.StatusEffects.LogicalStatusEffect lse =
+                            HeroesOfHat.StatusEffects.LogicalStatusEffect.KnockBack(
+                                HeroesOfHat.StatusEffects.StatusEffectRank.Harmful_Weak,
                                 knockBackForce,
                                 KNOCK_BACK_TIME);
                         playerOther.StatusEffects.AddEffect(ref lse);

@@ -71,8 +71,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
             {
                 case EnemyState.Dead:
                     // Once the death clip has finished, the body is handed to free physics so it
-                    // can fall, unless it has been made Immobile.
-                    if (bbac.animationState == BumbleBearAnimationState.Die && bbac.animationController.HasFinished && physicsGroup != PhysicsGroup.Immobile)
+                    // can fall, unless it has been made Fixed.
+                    if (bbac.animationState == BumbleBearAnimationState.Die && bbac.animationController.HasFinished && physicsGroup != PhysicsGroup.Fixed)
                     {
                         physicsGroup = PhysicsGroup.Free;
                     }

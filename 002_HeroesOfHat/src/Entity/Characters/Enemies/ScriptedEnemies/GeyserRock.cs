@@ -1,12 +1,9 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using HeroesOfHat.Entity.Physics;
 using HeroesOfHat.Entity.Projectiles;
-using Hats.Levels;
-using HeroesOfHat.Gameplay;
 using HeroesOfHat.Levels;
 using HeroesOfHat.StatusEffects;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 
 namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
 {

@@ -3,7 +3,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
     using HeroesOfHat.Entity.Platforms;
     using HeroesOfHat.Entity.Projectiles;
     using HeroesOfHat.StatusEffects;
-    using HeroesOfHat.Utility.HoHConstants;
+    using static HeroesOfHat.Utility.HoHConstants;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using System;

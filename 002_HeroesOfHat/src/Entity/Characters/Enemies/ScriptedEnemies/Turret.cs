@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using HeroesOfHat.Entity.Projectiles;
 using HeroesOfHat.Levels;
 using HeroesOfHat.Utility;
-using HeroesOfHat.Utility.HoHConstants;
+using static HeroesOfHat.Utility.HoHConstants;
 using HeroesOfHat.Entity.Characters;
 
 namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
