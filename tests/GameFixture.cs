@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using HeroesOfHat.StateManagement;
+using Microsoft.Xna.Framework.Storage;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace HeroesOfHat.Tests
+{
+    /// <summary>
+    /// One running game for every test: MonoGame allows one Game at a time, and the game keeps its
+    /// players, input and sounds in statics. Saves go to a temporary folder.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        public readonly Game1 Game;
+        public readonly SceneManager SceneManager;
+
+        public GameFixture()
+        {
+            StorageDevice.RootFolder = Directory.CreateTempSubdirectory("hoh-saves").FullName;
+            Game = new Game1();
+            Game.RunOneFrame();
+            SceneManager = Game.Components.OfType<SceneManager>().Single();
+        }
+
+        public List<Scene> Scenes
+        {
+            get
+            {
+                FieldInfo scenes = typeof(SceneManager).GetField("sceneCollection", BindingFlags.NonPublic | BindingFlags.Instance);
+                return (List<Scene>)scenes.GetValue(SceneManager);
+            }
+        }
+
+        public T Scene<T>() where T : Scene
+        {
+            return Scenes.OfType<T>().LastOrDefault();
+        }
+
+        /// <summary>
+        /// Runs frames of the game until done answers true, or gives up after maxFrames.
+        /// </summary>
+        public bool StepUntil(Func<bool> done, int maxFrames = 1200)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+            {
+                Game.RunOneFrame();
+            }
+            return done();
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
