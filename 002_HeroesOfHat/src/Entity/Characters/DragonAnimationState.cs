@@ -27,6 +27,9 @@ namespace HeroesOfHat.Entity.Characters
         TailSwipe,
         TakeOff,
         Idle,
-        Null
+        /// <summary>
+        /// No special clip: the plain flying state, which Dragon waits for before landing or attacking.
+        /// </summary>
+        Null = Fly
     }
 }

@@ -1261,8 +1261,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies
         {
             if (IsGrounded)
             {
-                // Null means no clip is set after the descent, which marks the first grounded
-                // frame. Land and its side effects are triggered only then.
+                // Null is plain flying, so the first grounded frame after the descent starts Land;
+                // Land and its side effects are triggered only then.
                 if (this.dac.animationState == DragonAnimationState.Null)
                 {
                     this.dac.crossFadeToClip(DragonAnimationState.Land);
