@@ -14,10 +14,11 @@ namespace ContentGenerator
         /// sharing one vertex and index buffer, each with its own BasicEffect. tag: none | box
         /// (Dictionary with "BoundingBox") | triangles (also "Triangles", the box's 12 faces) | anim
         /// (a CustomModelAnimation ModelData whose "Take 001" lasts frames/30 s, with a root clip when
-        /// root is set). With a label, every face shows labelTexture (an asset beside the model).
+        /// root is set, and whose mesh bones rise by lift halfway through). With a label, every face shows
+        /// labelTexture (an asset beside the model).
         /// </summary>
         public static byte[] Box(Vector3 min, Vector3 max, string[] meshes, string tag, int frames, bool root,
-            Vector3 color, string labelTexture)
+            float lift, Vector3 color, string labelTexture)
         {
             Xnb x = new Xnb();
             BinaryWriter w = x.W;
@@ -70,7 +71,7 @@ namespace ContentGenerator
             w.Write((byte)1);
             if (tag == "anim")
             {
-                ModelData(x, bones, frames, root);
+                ModelData(x, bones, frames, root, lift);
             }
             else if (tag == "box" || tag == "triangles")
             {
@@ -201,24 +202,24 @@ namespace ContentGenerator
 
         /// <summary>
         /// CustomModelAnimation.ModelData (layout in stubs/CustomModelAnimation/ModelDataReader.cs):
-        /// "Take 001" holds each mesh bone at rest from 0 to frames/30 s; the root clip, if any, the same
-        /// for bone 0.
+        /// "Take 001" holds each mesh bone at rest at 0 and frames/30 s, lifted by lift halfway; the root
+        /// clip, if any, holds bone 0 at rest.
         /// </summary>
-        static void ModelData(Xnb x, int bones, int frames, bool root)
+        static void ModelData(Xnb x, int bones, int frames, bool root, float lift)
         {
             BinaryWriter w = x.W;
             x.Type("CustomModelAnimation.ModelDataReader, CustomModelAnimation");
             long duration = frames * TimeSpan.TicksPerSecond / 30;
             w.Write(1);
-            Clip(w, duration, 1, bones);
+            Clip(w, duration, 1, bones, lift);
             w.Write(root ? 1 : 0);
             if (root)
             {
-                Clip(w, duration, 0, 1);
+                Clip(w, duration, 0, 1, 0);
             }
         }
 
-        static void Clip(BinaryWriter w, long duration, int firstBone, int endBone)
+        static void Clip(BinaryWriter w, long duration, int firstBone, int endBone, float lift)
         {
             w.Write("Take 001");
             w.Write(duration);
@@ -226,11 +227,11 @@ namespace ContentGenerator
             for (int b = firstBone; b < endBone; b++)
             {
                 w.Write(b);
-                w.Write(2);
-                foreach (long t in new[] { 0, duration })
+                w.Write(3);
+                foreach (long t in new[] { 0, duration / 2, duration })
                 {
                     w.Write(t);
-                    foreach (float f in new float[] { 0, 0, 0, 0, 0, 0, 1, 1, 1, 1 })
+                    foreach (float f in new float[] { 0, t == duration / 2 ? lift : 0, 0, 0, 0, 0, 1, 1, 1, 1 })
                     {
                         w.Write(f);
                     }

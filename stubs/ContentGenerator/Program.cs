@@ -83,7 +83,8 @@ namespace ContentGenerator
             }
             pak[name] = Models.Box(min, max, p["meshes"].Split(','), p["tag"],
                 p.TryGetValue("frames", out string frames) ? int.Parse(frames) : 0,
-                p.TryGetValue("root", out string root) && root == "yes", Rgb(p), label);
+                p.TryGetValue("root", out string root) && root == "yes",
+                p.TryGetValue("lift", out string lift) ? float.Parse(lift, CultureInfo.InvariantCulture) : 0, Rgb(p), label);
         }
 
         static byte[] Effect(Dictionary<string, string> p)

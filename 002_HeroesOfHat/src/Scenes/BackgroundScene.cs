@@ -311,7 +311,7 @@ namespace HeroesOfHat.Scenes
                     break;
 
                 case "Extras":
-                    models[EXTRAS_SIGN].PlayClip();
+                    models[GameConstants.TRIAL_MODE ? BUYNOW_SIGN : EXTRAS_SIGN].PlayClip();
                     break;
 
                 case "BuyNow":
