@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using HeroesOfHat.Audio;
+using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Scenes.Levels;
 using HeroesOfHat.Scenes;
 using HeroesOfHat.Scenes.Menu;
@@ -26,6 +26,7 @@ namespace HeroesOfHat.Tests
     {
         readonly GameFixture game;
         static readonly Player One = Player.GetPlayer(0);
+        static readonly Player Two = Player.GetPlayer(1);
 
         public MenuTests(GameFixture game)
         {
@@ -57,15 +58,15 @@ namespace HeroesOfHat.Tests
         }
 
         /// <summary>
-        /// Holds button down on pad one for one input poll of scene.
+        /// Holds button down on a pad (one unless told) for one input poll of scene.
         /// </summary>
-        static void Press(Scene scene, Buttons button)
+        static void Press(Scene scene, Buttons button, int pad = 0)
         {
             var pads = (GamePadState[])typeof(UserInput)
                 .GetField("currentGamePadStates", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            pads[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, button);
+            pads[pad] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, button);
             scene.HandleInput(new GameTime());
-            pads[0] = new GamePadState();
+            pads[pad] = new GamePadState();
         }
 
         /// <summary>
@@ -76,6 +77,31 @@ namespace HeroesOfHat.Tests
             Assert.True(game.StepUntil(() => game.SceneManager.MenuBackgroundScene.isBookFinished()));
             Press(levels, Buttons.B);
             MainMenu();
+        }
+
+        /// <summary>
+        /// Starts Stillness of the Wood on Normal from level select; the loading screen shows its art.
+        /// </summary>
+        ForestOne StartForestOne()
+        {
+            Open<LevelSelectScene>(0).entryCollection[0].OnSelectEntry(One);
+            game.Scene<DifficultySelectScene<ForestOne>>().entryCollection[0].OnSelectEntry(One);
+            Assert.Same(game.SceneManager.textureList[1], typeof(LoadingScene)
+                .GetField("levelArt", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Scene<LoadingScene>()));
+            Assert.True(game.StepUntil(() => game.Scene<LoadingScene>() == null && game.SceneManager.GamePlayScene is ForestOne));
+            return (ForestOne)game.SceneManager.GamePlayScene;
+        }
+
+        /// <summary>
+        /// Leaves the level through the pause menu's Exit and its confirmation, to level select.
+        /// </summary>
+        LevelSelectScene ExitLevel(GamePlayScene level)
+        {
+            Press(level, Buttons.Start);
+            game.Scene<PauseMenuScene>().entryCollection[2].OnSelectEntry(One);
+            Press(game.Scene<ConfirmationScene>(), Buttons.A);
+            Assert.True(game.StepUntil(() => game.Scene<LoadingScene>() == null && game.Scene<LevelSelectScene>() != null));
+            return game.Scene<LevelSelectScene>();
         }
 
         [Fact]
@@ -217,6 +243,69 @@ namespace HeroesOfHat.Tests
             Assert.IsType<LoadingScene>(game.Scenes.Last());
             Assert.NotSame(before, MainMenu());
             Assert.True(Guide.IsTrialMode);
+        }
+
+        [Fact]
+        public void StartPausesForTheControllingPlayer_ExitAsksFirst()
+        {
+            ForestOne level = StartForestOne();
+            Press(level, Buttons.Start);
+            PauseMenuScene pause = game.Scene<PauseMenuScene>();
+            Assert.Same(One, pause.ControllingPlayer);
+            pause.entryCollection[1].OnSelectEntry(One);
+            Press(game.Scene<SettingsMenuScene>(), Buttons.B);
+            pause.entryCollection[0].OnSelectEntry(One);
+            Assert.Equal(SceneState.Dead, pause.SceneState);
+
+            Press(level, Buttons.Start);
+            pause = game.Scene<PauseMenuScene>();
+            pause.entryCollection[2].OnSelectEntry(One);
+            Press(game.Scene<ConfirmationScene>(), Buttons.B);
+            Assert.True(game.StepUntil(() => game.Scene<ConfirmationScene>() == null));
+            Assert.Same(pause, game.Scenes.Last());
+            pause.entryCollection[0].OnSelectEntry(One);
+            LeaveLevelSelect(ExitLevel(level));
+        }
+
+        [Fact]
+        public void AnotherPadJoinsOnlyInTheSpawnArea_ItsStartOpensTheSecondaryPauseMenu()
+        {
+            ForestOne level = StartForestOne();
+            Hero first = level.Heroes.Single();
+            level.WorldManager.moveEntity(first, first.Position + new Vector3(40, 2, 0));
+            Assert.True(game.StepUntil(() => !level.canSpawn, 60));
+            Press(level, Buttons.Start, 1);
+            Assert.Single(level.Heroes);
+
+            level.WorldManager.moveEntity(first, level.WorldManager.StartingCheckpoint.Position + Vector3.Up * 2);
+            Assert.True(game.StepUntil(() => level.canSpawn, 60));
+            Press(level, Buttons.Start, 1);
+            Assert.Equal(2, level.Heroes.Count);
+
+            Press(level, Buttons.Start, 1);
+            SecondaryPauseMenuScene pause = game.Scene<SecondaryPauseMenuScene>();
+            Assert.Same(Two, pause.ControllingPlayer);
+            pause.entryCollection[2].OnSelectEntry(Two);
+            Press(game.Scene<ConfirmationScene>(), Buttons.A, 1);
+            Assert.Same(first, level.Heroes.Single());
+            LeaveLevelSelect(ExitLevel(level));
+        }
+
+        [Fact]
+        public void VictoryContinuesToLevelSelectOnTheNextLevel_BackIsIgnored()
+        {
+            ForestOne level = StartForestOne();
+            level.Finished();
+            Assert.True(game.StepUntil(() => game.Scene<LoadingScene>() == null && game.Scene<VictoryScene>()?.SceneState == SceneState.Active));
+            VictoryScene victory = game.Scene<VictoryScene>();
+            Press(victory, Buttons.B);
+            game.Game.RunOneFrame();
+            Assert.Equal(SceneState.Active, victory.SceneState);
+            victory.entryCollection[0].OnSelectEntry(One);
+            Assert.True(game.StepUntil(() => game.Scenes.Last() is LevelSelectScene));
+            LevelSelectScene levels = game.Scene<LevelSelectScene>();
+            Assert.Equal(1, levels.selectedEntry);
+            LeaveLevelSelect(levels);
         }
     }
 }
