@@ -16,7 +16,7 @@ using Xunit;
 namespace HeroesOfHat.Tests
 {
     [Collection("Game")]
-    public class LevelTests
+    public partial class LevelTests
     {
         readonly GameFixture game;
 
@@ -27,13 +27,10 @@ namespace HeroesOfHat.Tests
 
         /// <summary>
         /// Starts the level as the difficulty menu does and checks its hero stands at checkpoint 0
-        /// with the given hats; then the hero picks up page 0 and walks into the Finish, and the
-        /// level ends in the victory scene with its time and that page in player one's progress.
+        /// with the given hats.
         /// </summary>
-        void PlaysToTheFinish(Func<SceneManager, Player, GamePlayScene> create, params Type[] hats)
+        Hero Start(GamePlayScene level, params Type[] hats)
         {
-            Player player = Player.GetPlayer(0);
-            GamePlayScene level = create(game.SceneManager, player);
             LoadingScene.Load(game.SceneManager, true, false, game.SceneManager.textureList[LevelSelectScene.levelIndex(level.GetType())], level);
             Assert.True(game.StepUntil(() => game.Scene<LoadingScene>() == null && game.Scene<GamePlayScene>() == level));
 
@@ -43,18 +40,38 @@ namespace HeroesOfHat.Tests
             Assert.True(game.StepUntil(() => hero.IsGrounded, 60));
             Assert.True(start.AABB.Intersects(hero.AABB));
             Assert.Equal(hats, hero.hatCollection.Select(h => h?.GetType()));
+            return hero;
+        }
 
-            level.WorldManager.moveEntity(hero, level.Collectables[0].Position);
-            Assert.True(game.StepUntil(() => level.Collectables[0].isCollected, 10));
+        /// <summary>
+        /// The hero walks into the level's LevelFinish, and the level ends in the victory scene with
+        /// its time and the pages collected in player one's progress.
+        /// </summary>
+        GameState.LevelState Finish(GamePlayScene level, Hero hero, int pages)
+        {
             LevelFinish finish = level.WorldManager.getCubes(level.WorldManager.worldBoundaries, new List<Cube>())
                 .SelectMany(c => c.containedEntities).OfType<LevelFinish>().First();
             level.WorldManager.moveEntity(hero, finish.Position);
             Assert.True(game.StepUntil(() => level.hasBegunFinish, 10));
             Assert.True(game.StepUntil(() => game.Scene<VictoryScene>() != null, 1200));
 
-            GameState.LevelState progress = player.settings[level.GetType()];
+            GameState.LevelState progress = level.ControllingPlayer.settings[level.GetType()];
             Assert.Equal(level.LevelTimer.ElapsedMilliseconds, progress.time);
-            Assert.True(progress.time > 0 && progress[0] && progress.Count == 1);
+            Assert.True(progress.time > 0 && progress.Count == pages);
+            return progress;
+        }
+
+        /// <summary>
+        /// Starts the level; then the hero picks up page 0 and walks into the Finish, and the level
+        /// ends with its time and that page in player one's progress.
+        /// </summary>
+        void PlaysToTheFinish(Func<SceneManager, Player, GamePlayScene> create, params Type[] hats)
+        {
+            GamePlayScene level = create(game.SceneManager, Player.GetPlayer(0));
+            Hero hero = Start(level, hats);
+            level.WorldManager.moveEntity(hero, level.Collectables[0].Position);
+            Assert.True(game.StepUntil(() => level.Collectables[0].isCollected, 10));
+            Assert.True(Finish(level, hero, 1)[0]);
         }
 
         [Fact]
