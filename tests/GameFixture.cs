@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using HeroesOfHat.Scenes;
+using HeroesOfHat.Scenes.Menu;
 using HeroesOfHat.StateManagement;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
@@ -13,12 +15,16 @@ namespace HeroesOfHat.Tests
 {
     /// <summary>
     /// One running game for every test: MonoGame allows one Game at a time, and the game keeps its
-    /// players, input and sounds in statics. Saves go to a temporary folder.
+    /// players, input and sounds in statics. Saves go to a temporary folder. The game is started
+    /// and stepped until its intro has played out into the main menu; what was seen is kept for
+    /// the start's own test, whichever test runs first.
     /// </summary>
     public sealed class GameFixture : IDisposable
     {
         public readonly Game1 Game;
         public readonly SceneManager SceneManager;
+        public readonly bool IntroShown;
+        public readonly bool MainMenuAfterIntro;
 
         public GameFixture()
         {
@@ -26,6 +32,25 @@ namespace HeroesOfHat.Tests
             Game = new Game1();
             Game.RunOneFrame();
             SceneManager = Game.Components.OfType<SceneManager>().Single();
+            IntroShown = StepUntil(() => Scene<IntroMovieScene>() != null);
+            MainMenuAfterIntro = StepUntil(() => Scene<LoadingScene>() == null && SceneManager.MainMenuScene != null)
+                && Scene<IntroMovieScene>() == null && SceneManager.MenuBackgroundScene != null;
+        }
+
+        /// <summary>
+        /// Goes back to the main menu the way the game leaves a level for it, unless the main menu is
+        /// on top within two seconds.
+        /// </summary>
+        public void ToMainMenu()
+        {
+            if (StepUntil(() => Scene<LoadingScene>() == null && SceneManager.MainMenuScene != null && SceneManager.MenuBackgroundScene != null, 120))
+            {
+                return;
+            }
+            BackgroundScene background = new BackgroundScene(SceneManager);
+            background.camera.initStartScreenCurve();
+            LoadingScene.Load(SceneManager, true, false, background, new MainMenuScene(SceneManager));
+            Assert.True(StepUntil(() => Scene<LoadingScene>() == null && SceneManager.MainMenuScene != null));
         }
 
         public List<Scene> Scenes

@@ -15,25 +15,25 @@ namespace HeroesOfHat.Tests
         [Fact]
         public void NewSwampOnePlaysToTheFinish()
         {
-            PlaysToTheFinish((s, p) => new NewSwampOne(s, p), typeof(ArcherHat), typeof(JesterHat), null);
+            PlaysToTheFinish<NewSwampOne>(typeof(ArcherHat), typeof(JesterHat), null);
         }
 
         [Fact]
         public void SwampTwoPlaysToTheFinish()
         {
-            PlaysToTheFinish((s, p) => new SwampTwo(s, p), typeof(ArcherHat), typeof(JesterHat), null);
+            PlaysToTheFinish<SwampTwo>(typeof(ArcherHat), typeof(JesterHat), null);
         }
 
         [Fact]
         public void CavePlaysToTheFinish()
         {
-            PlaysToTheFinish((s, p) => new Cave(s, p), typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+            PlaysToTheFinish<Cave>(typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
         }
 
         [Fact]
         public void CastlePlaysToTheFinish()
         {
-            PlaysToTheFinish((s, p) => new Castle(s, p), typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+            PlaysToTheFinish<Castle>(typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
         }
 
         /// <summary>
@@ -45,8 +45,7 @@ namespace HeroesOfHat.Tests
         [Fact]
         public void BossLevelEndsInTheFinishTheDragonFightLeaves()
         {
-            BossLevel level = new BossLevel(game.SceneManager, Player.GetPlayer(0));
-            Hero hero = Start(level, typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+            Hero hero = Start(out BossLevel level, typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
             Dragon dragon = level.Drag;
             level.WorldManager.moveEntity(hero, new Vector3(-10, 0, 0));
             Assert.True(game.StepUntil(() => dragon.CurrentPhase == FightPhaseState.FirstAir && dragon.StartFight, 3600));
@@ -56,7 +55,7 @@ namespace HeroesOfHat.Tests
             ShootFrom(level, hero, 72, -1);
             Assert.True(game.StepUntil(() => dragon.CurrentPhase == FightPhaseState.SecondStunned, 240));
             Assert.True(game.StepUntil(() => dragon.CurrentPhase == FightPhaseState.Dead, 3600));
-            Finish(level, hero, 0);
+            Assert.Equal(0, Finish(level, hero).Count);
         }
 
         /// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using CustomModelAnimation;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Hats;
 using HeroesOfHat.Entity.Triggers;
@@ -11,6 +13,8 @@ using HeroesOfHat.Scenes.Levels;
 using HeroesOfHat.Scenes.Menu;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users;
+using HeroesOfHat.Utility;
+using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
 namespace HeroesOfHat.Tests
@@ -26,14 +30,27 @@ namespace HeroesOfHat.Tests
         }
 
         /// <summary>
-        /// Starts the level as the difficulty menu does and checks its hero stands at checkpoint 0
-        /// with the given hats.
+        /// Starts the level from its difficulty menu's Normal, as a player does after choosing it on
+        /// level select; for a level the trial locks there, the test's own call turns the trial off
+        /// until the level has loaded. Checks its hero stands at checkpoint 0 with the given hats.
         /// </summary>
-        Hero Start(GamePlayScene level, params Type[] hats)
+        Hero Start<T>(out T level, params Type[] hats) where T : GamePlayScene
         {
-            LoadingScene.Load(game.SceneManager, true, false, game.SceneManager.textureList[LevelSelectScene.levelIndex(level.GetType())], level);
-            Assert.True(game.StepUntil(() => game.Scene<LoadingScene>() == null && game.Scene<GamePlayScene>() == level));
+            Player player = Player.GetPlayer(0);
+            Guide.IsTrialMode = typeof(T) == typeof(ForestOne) || typeof(T) == typeof(ForestTwo);
+            HoHConstants.GameConstants.TRIAL_MODE = Guide.IsTrialMode;
+            try
+            {
+                new DifficultySelectScene<T>(game.SceneManager, player).entryCollection.Single(e => e.Text == "Normal").OnSelectEntry(player);
+                Assert.True(game.StepUntil(() => game.Scene<LoadingScene>() == null && game.Scene<T>() != null));
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+                HoHConstants.GameConstants.TRIAL_MODE = true;
+            }
 
+            level = game.Scene<T>();
             Hero hero = level.Heroes.Single();
             CheckPoint start = level.WorldManager.StartingCheckpoint;
             Assert.Equal(0, start.Number);
@@ -43,21 +60,33 @@ namespace HeroesOfHat.Tests
             return hero;
         }
 
+        static IEnumerable<T> Entities<T>(GamePlayScene level)
+        {
+            return level.WorldManager.getCubes(level.WorldManager.worldBoundaries, new List<Cube>())
+                .SelectMany(c => c.containedEntities).OfType<T>();
+        }
+
         /// <summary>
         /// The hero walks into the level's LevelFinish, and the level ends in the victory scene with
-        /// its time and the pages collected in player one's progress.
+        /// its time (the better of it and any earlier one) and the pages collected added to player
+        /// one's progress.
         /// </summary>
-        GameState.LevelState Finish(GamePlayScene level, Hero hero, int pages)
+        GameState.LevelState Finish(GamePlayScene level, Hero hero)
         {
-            LevelFinish finish = level.WorldManager.getCubes(level.WorldManager.worldBoundaries, new List<Cube>())
-                .SelectMany(c => c.containedEntities).OfType<LevelFinish>().First();
+            GameState.LevelState before = level.ControllingPlayer.settings[level.GetType()];
+            LevelFinish finish = Entities<LevelFinish>(level).First();
             level.WorldManager.moveEntity(hero, finish.Position);
             Assert.True(game.StepUntil(() => level.hasBegunFinish, 10));
             Assert.True(game.StepUntil(() => game.Scene<VictoryScene>() != null, 1200));
 
             GameState.LevelState progress = level.ControllingPlayer.settings[level.GetType()];
-            Assert.Equal(level.LevelTimer.ElapsedMilliseconds, progress.time);
-            Assert.True(progress.time > 0 && progress.Count == pages);
+            long time = level.LevelTimer.ElapsedMilliseconds;
+            Assert.True(time > 0);
+            Assert.Equal(before.time == 0 ? time : Math.Min(before.time, time), progress.time);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(before[i] || (level.Collectables[i]?.isCollected ?? false), progress[i]);
+            }
             return progress;
         }
 
@@ -65,25 +94,46 @@ namespace HeroesOfHat.Tests
         /// Starts the level; then the hero picks up page 0 and walks into the Finish, and the level
         /// ends with its time and that page in player one's progress.
         /// </summary>
-        void PlaysToTheFinish(Func<SceneManager, Player, GamePlayScene> create, params Type[] hats)
+        void PlaysToTheFinish<T>(params Type[] hats) where T : GamePlayScene
         {
-            GamePlayScene level = create(game.SceneManager, Player.GetPlayer(0));
-            Hero hero = Start(level, hats);
+            Hero hero = Start(out T level, hats);
             level.WorldManager.moveEntity(hero, level.Collectables[0].Position);
             Assert.True(game.StepUntil(() => level.Collectables[0].isCollected, 10));
-            Assert.True(Finish(level, hero, 1)[0]);
+            Assert.True(Finish(level, hero)[0]);
         }
 
         [Fact]
         public void ForestOnePlaysToTheFinish()
         {
-            PlaysToTheFinish((s, p) => new ForestOne(s, p), typeof(ArcherHat), null, null);
+            PlaysToTheFinish<ForestOne>(typeof(ArcherHat), null, null);
         }
 
         [Fact]
         public void ForestTwoPlaysToTheFinish()
         {
-            PlaysToTheFinish((s, p) => new ForestTwo(s, p), typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+            PlaysToTheFinish<ForestTwo>(typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+        }
+
+        /// <summary>
+        /// A hero reaching the later checkpoint turns its book's pages, frames 90 to 188 at five
+        /// times the rate (0.65 s), once: the clip ends, holds and is not started again while the
+        /// hero stays; heroes now come back at this checkpoint.
+        /// </summary>
+        [Fact]
+        public void ACheckPointTurnsItsPagesOnceWhenAHeroReachesIt()
+        {
+            Hero hero = Start(out ForestOne level, typeof(ArcherHat), null, null);
+            CheckPoint later = Entities<CheckPoint>(level).Single(c => c.Number == 1);
+            var pages = (RigidAnimationPlayer)typeof(CheckPoint).GetField("rigidPlayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(later);
+            int completed = 0;
+            pages.Completed += (sender, e) => completed++;
+
+            level.WorldManager.moveEntity(hero, later.Position);
+            Assert.True(game.StepUntil(() => level.WorldManager.LastCheckPoint == later, 10));
+            Assert.False(game.StepUntil(() => completed > 0, 25));
+            Assert.True(game.StepUntil(() => completed > 0, 30));
+            game.StepUntil(() => false, 60);
+            Assert.Equal(1, completed);
         }
 
         [Fact]

@@ -38,6 +38,7 @@ namespace HeroesOfHat.Tests
         /// </summary>
         MainMenuScene MainMenu()
         {
+            game.ToMainMenu();
             Assert.True(game.StepUntil(() => game.SceneManager.MainMenuScene != null
                 && game.SceneManager.MenuBackgroundScene?.getCameraPosition().Z > 60));
             return game.SceneManager.MainMenuScene;

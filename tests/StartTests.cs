@@ -1,5 +1,3 @@
-using HeroesOfHat.Scenes;
-using HeroesOfHat.Scenes.Menu;
 using Xunit;
 
 namespace HeroesOfHat.Tests
@@ -17,10 +15,8 @@ namespace HeroesOfHat.Tests
         [Fact]
         public void TheIntroPlaysOutIntoTheMainMenu()
         {
-            Assert.True(game.StepUntil(() => game.Scene<IntroMovieScene>() != null));
-            Assert.True(game.StepUntil(() => game.Scene<LoadingScene>() == null && game.SceneManager.MainMenuScene != null));
-            Assert.Null(game.Scene<IntroMovieScene>());
-            Assert.NotNull(game.SceneManager.MenuBackgroundScene);
+            Assert.True(game.IntroShown);
+            Assert.True(game.MainMenuAfterIntro);
         }
     }
 }
