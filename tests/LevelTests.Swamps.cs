@@ -1,7 +1,12 @@
+using System.Linq;
+using System.Reflection;
+using HeroesOfHat.Entity;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Characters.Enemies;
 using HeroesOfHat.Entity.Hats;
+using HeroesOfHat.Entity.Misc;
 using HeroesOfHat.Entity.Projectiles;
+using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Scenes;
 using HeroesOfHat.Scenes.Levels;
 using HeroesOfHat.Users;
@@ -28,6 +33,24 @@ namespace HeroesOfHat.Tests
         public void CavePlaysToTheFinish()
         {
             PlaysToTheFinish<Cave>(typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+        }
+
+        /// <summary>
+        /// In Cave the jester hat's bomb, placed by the key, goes off and launches the key up into
+        /// its zone, which draws it to the lock at the door: the door opens and stops blocking.
+        /// </summary>
+        [Fact]
+        public void CavesKeyBombedIntoItsZoneOpensTheDoor()
+        {
+            Hero hero = Start(out Cave level, typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+            SkeletonKey key = Entities<SkeletonKey>(level).Single();
+            LockedDoor door = Entities<LockedDoor>(level).Single();
+            level.WorldManager.moveEntity(hero, key.Position + new Vector3(-1, 1, 0));
+            Assert.True(game.StepUntil(() => hero.IsGrounded && level.Camera.UpdateBox.Contains(hero.AABB) == ContainmentType.Contains, 600));
+            hero.Facing = FacingDirection.Right;
+            typeof(JesterHat).GetMethod("placeBomb", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hero.hatCollection[1], new object[] { new GameTime() });
+            Assert.True(game.StepUntil(() => door.physicsGroup == PhysicsGroup.Free, 600));
+            Assert.True(Entities<KeyZoneTrigger>(level).Single().Unlocked);
         }
 
         [Fact]
