@@ -2,6 +2,7 @@
 // drawn with BasicEffect, with the mesh names and Tag the game's code expects.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using Microsoft.Xna.Framework;
 
@@ -147,17 +148,18 @@ namespace ContentGenerator
             };
         }
 
+        /// <summary>The box's triangle list over the 24 face corners: (0,1,2) and (0,2,3) of each face.</summary>
+        internal static readonly ushort[] BoxIndices = Enumerable.Range(0, 36)
+            .Select(i => (ushort)(i / 6 * 4 + new[] { 0, 1, 2, 0, 2, 3 }[i % 6])).ToArray();
+
         static void IndexBuffer(Xnb x)
         {
             x.Type(Xnb.Ns + "IndexBufferReader");
             x.W.Write(true);
-            x.W.Write(36 * 2);
-            for (short f = 0; f < 6; f++)
+            x.W.Write(BoxIndices.Length * 2);
+            foreach (ushort index in BoxIndices)
             {
-                foreach (short k in new short[] { 0, 1, 2, 0, 2, 3 })
-                {
-                    x.W.Write((short)(f * 4 + k));
-                }
+                x.W.Write(index);
             }
         }
 

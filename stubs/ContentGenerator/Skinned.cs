@@ -50,13 +50,10 @@ namespace ContentGenerator
                     w.Write(0f);
                 }
             }
-            w.Write(36);
-            for (int f = 0; f < 6; f++)
+            w.Write(Models.BoxIndices.Length);
+            foreach (ushort index in Models.BoxIndices)
             {
-                foreach (int k in new[] { 0, 1, 2, 0, 2, 3 })
-                {
-                    w.Write((ushort)(f * 4 + k));
-                }
+                w.Write(index);
             }
 
             w.Write(clips.Length);
