@@ -30,6 +30,8 @@ namespace HeroesOfHat.Tests
         {
             StorageDevice.RootFolder = Directory.CreateTempSubdirectory("hoh-saves").FullName;
             Game = new Game1();
+            // One update a frame, however slow the machine draws, so that a count of frames is game time.
+            Game.MaxElapsedTime = Game.TargetElapsedTime;
             Game.RunOneFrame();
             SceneManager = Game.Components.OfType<SceneManager>().Single();
             IntroShown = StepUntil(() => Scene<IntroMovieScene>() != null);

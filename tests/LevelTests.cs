@@ -128,8 +128,6 @@ namespace HeroesOfHat.Tests
             int completed = 0;
             pages.Completed += (sender, e) => completed++;
 
-            // Half a second of frames first, so the game has caught up on the time the load took.
-            game.StepUntil(() => false, 30);
             level.WorldManager.moveEntity(hero, later.Position);
             Assert.True(game.StepUntil(() => level.WorldManager.LastCheckPoint == later, 10));
             Assert.False(game.StepUntil(() => completed > 0, 25));
