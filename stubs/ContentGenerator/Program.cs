@@ -53,7 +53,7 @@ namespace ContentGenerator
                         break;
                     case "song":
                         Write(root, name + ".ogg", ResourceBytes("silence.ogg"));
-                        Write(root, name + ".xnb", Media.Song(Path.GetFileName(name) + ".ogg", 1000));
+                        Write(root, name + ".xnb", Media.Song(Path.GetFileName(name) + ".ogg", 60000));
                         break;
                     case "video":
                         int[] frame = Numbers(p["size"], 'x');
