@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using CustomModelAnimation;
 using HeroesOfHat.Entity.Characters;
+using HeroesOfHat.Entity.Characters.Enemies;
 using HeroesOfHat.Entity.Hats;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Levels;
@@ -14,6 +15,7 @@ using HeroesOfHat.Scenes.Menu;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users;
 using HeroesOfHat.Utility;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -134,6 +136,18 @@ namespace HeroesOfHat.Tests
             Assert.True(game.StepUntil(() => completed > 0, 30));
             game.StepUntil(() => false, 60);
             Assert.Equal(1, completed);
+        }
+
+        /// <summary>
+        /// A hero standing by ForestOne's knight, within its sword's reach, is swung at and loses health.
+        /// </summary>
+        [Fact]
+        public void AKnightNextToTheHeroSwingsAndHurtsHim()
+        {
+            Hero hero = Start(out ForestOne level, typeof(ArcherHat), null, null);
+            Melee knight = Entities<Melee>(level).Single();
+            level.WorldManager.moveEntity(hero, knight.Position + new Vector3(1, 0, 0));
+            Assert.True(game.StepUntil(() => hero.Health < HoHConstants.GameConstants.HERO_STARTING_HEALTH, 120));
         }
 
         [Fact]

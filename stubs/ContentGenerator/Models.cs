@@ -15,7 +15,8 @@ namespace ContentGenerator
         /// sharing one vertex and index buffer, each with its own BasicEffect. tag: none | box
         /// (Dictionary with "BoundingBox") | triangles (also "Triangles", the box's 12 faces) | anim
         /// (a CustomModelAnimation ModelData whose "Take 001" lasts frames/30 s, with a root clip when
-        /// root is set, and whose mesh bones rise by lift halfway through). With a label, every face shows
+        /// root is set, and whose mesh bones rise by lift halfway through; with a Collision mesh it also
+        /// holds "BoundingBox"). With a label, every face shows
         /// labelTexture (an asset beside the model).
         /// </summary>
         public static byte[] Box(Vector3 min, Vector3 max, string[] meshes, string tag, int frames, bool root,
@@ -73,6 +74,16 @@ namespace ContentGenerator
             if (tag == "anim")
             {
                 ModelData(x, bones, frames, root, lift);
+                // Entries: the BoundingBox that a model with a "Collision" mesh must carry.
+                bool collision = meshes.Contains("Collision");
+                w.Write(collision ? 1 : 0);
+                if (collision)
+                {
+                    w.Write("BoundingBox");
+                    x.Type(Xnb.Ns + "BoundingBoxReader");
+                    x.Vector3(min);
+                    x.Vector3(max);
+                }
             }
             else if (tag == "box" || tag == "triangles")
             {

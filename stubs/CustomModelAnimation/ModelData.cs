@@ -8,8 +8,10 @@ namespace CustomModelAnimation
 {
     /// <summary>
     /// The animation clips of a rigid-animated model, by name, read by <see cref="ModelDataReader"/>.
+    /// Its entries are the model's other Tag data (such as "BoundingBox"), which the game reads from
+    /// the Tag of any model with a "Collision" mesh, animated or not.
     /// </summary>
-    public class ModelData
+    public class ModelData : Dictionary<string, object>
     {
         internal ModelData(Dictionary<string, ModelAnimationClip> modelAnimationClips,
             Dictionary<string, ModelAnimationClip> rootAnimationClips)

@@ -10,6 +10,8 @@
 // Body, little-endian; "string" is .NET BinaryWriter.Write(string): 7-bit-encoded byte length + UTF-8.
 //     int32   modelClipCount            then modelClipCount times: string name, clip   -> ModelAnimationClips
 //     int32   rootClipCount             then rootClipCount times:  string name, clip   -> RootAnimationClips
+//     int32   entryCount                then entryCount times: string key, ReadObject<object>() value
+//                                       -> the ModelData's own entries (e.g. "BoundingBox")
 // clip:
 //     int64   duration in TimeSpan ticks (100 ns)
 //     int32   trackCount
@@ -41,7 +43,15 @@ namespace CustomModelAnimation
         {
             Dictionary<string, ModelAnimationClip> modelClips = ReadClips(input);
             Dictionary<string, ModelAnimationClip> rootClips = ReadClips(input);
-            return new ModelData(modelClips, rootClips);
+            ModelData data = new ModelData(modelClips, rootClips);
+            int entryCount = input.ReadInt32();
+            for (int e = 0; e < entryCount; e++)
+            {
+                string key = input.ReadString();
+                data[key] = input.ReadObject<object>();
+            }
+
+            return data;
         }
 
         private static Dictionary<string, ModelAnimationClip> ReadClips(ContentReader input)

@@ -580,6 +580,7 @@ namespace HeroesOfHat.Levels
                                 case "VenusFlyTrap":
                                     VenusFlyTrap flyTrap = new VenusFlyTrap(model, position, rotation, scale, level.WorldManager);
                                     level.WorldManager.AddEntity(flyTrap);
+                                    if (id != null) dictionary.Add(id, flyTrap);
                                     break;
                                 case "Platform":
                                     Platform p = new Platform(model, position, rotation, scale, level.WorldManager);

@@ -30,8 +30,9 @@ namespace HeroesOfHat.Entity.Platforms
 
         public void OnTriggerEnter(Trigger trigger, WorldEntity cause, GameTime time)
         {
-            // Each trigger counts once; repeat presses of the same switch never add to the count.
-            if (!(this.velocity == Vector3.Zero) && !triggersSwitched.Contains(trigger))
+            // Switches count only while the platform is still, and each trigger counts once; repeat
+            // presses of the same switch never add to the count.
+            if (this.velocity == Vector3.Zero && !triggersSwitched.Contains(trigger))
             {
                 triggersSwitched.Add(trigger);
                 if (triggersSwitched.Count >= numberOfTriggers)

@@ -19,7 +19,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
     /// Plant that kills a hero outright once the hero has stayed inside its trigger area past the
     /// attack cooldown.
     /// </summary>
-    sealed class VenusFlyTrap : Enemy
+    sealed class VenusFlyTrap : Enemy, ITriggerTarget
     {
         private GamePlayScene level;
         private bool collidingLastTime;
