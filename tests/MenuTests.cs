@@ -154,6 +154,28 @@ namespace HeroesOfHat.Tests
             LeaveLevelSelect(levels);
         }
 
+        /// <summary>
+        /// Holding both bumpers, both triggers, left stick up and right stick down on level select
+        /// adds the levels not yet listed, here the bonus level: each level is then listed once.
+        /// </summary>
+        [Fact]
+        public void LevelSelectsEveryLevelComboListsEachLevelOnce()
+        {
+            LevelSelectScene levels = Open<LevelSelectScene>(0);
+            Assert.True(game.StepUntil(() => game.SceneManager.MenuBackgroundScene.isBookFinished()
+                && game.SceneManager.MenuBackgroundScene.getCameraPosition() == HoHConstants.CameraConstants.LEVEL_SELECT_CAMERA_POS));
+            GamePadState combo = new GamePadState(new Vector2(0, 1), new Vector2(0, -1), 1, 1,
+                Buttons.LeftShoulder | Buttons.RightShoulder | Buttons.LeftTrigger | Buttons.RightTrigger | Buttons.LeftThumbstickUp | Buttons.RightThumbstickDown);
+            foreach (string states in new[] { "currentGamePadStates", "previousGamePadStates" })
+            {
+                ((GamePadState[])typeof(UserInput).GetField(states, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[0] = combo;
+            }
+            levels.HandleInput(new GameTime());
+            Assert.Equal(LevelSelectScene.levels.Skip(1).Select(l => l.Key), levels.entryCollection.Select(e => e.Text));
+            game.Game.RunOneFrame();
+            LeaveLevelSelect(levels);
+        }
+
         [Fact]
         public void DifficultyOffersCheatOnlyOnceLevelsOneToSixHaveAllPages()
         {

@@ -14,10 +14,10 @@ namespace Microsoft.Xna.Framework.Storage
     {
         /// <summary>
         /// The folder that holds every device's containers, read when a device is selected. By
-        /// default "SavedGames" in the user's local application data folder.
+        /// default "SavedGames" in the user's local application data folder, created if it is missing.
         /// </summary>
         public static string RootFolder { get; set; } = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SavedGames");
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "SavedGames");
 
         private readonly PlayerIndex player;
         private readonly string folder;

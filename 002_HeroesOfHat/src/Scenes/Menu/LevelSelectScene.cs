@@ -178,8 +178,9 @@ namespace HeroesOfHat.Scenes.Menu
                         UserInput.IsHeld( Buttons.LeftThumbstickUp, controllingPlayer.playerIntIndex) && UserInput.IsHeld(Buttons.RightThumbstickDown, controllingPlayer.playerIntIndex)) {
                         Vector2 position = entryCollection[entryCollection.Count - 1].Position;
                         // This assumes the shown entries are exactly the first levels in table
-                        // order after the null slot, so it appends from index Count onward.
-                        for (int i = entryCollection.Count; i < levels.Length; ++i) {
+                        // order after the null slot, levels[1..Count], so it appends from index
+                        // Count + 1 onward.
+                        for (int i = entryCollection.Count + 1; i < levels.Length; ++i) {
                             position += new Vector2(0, (float)this.sceneManager.EntryFont.LineSpacing);
                             MenuEntry debug = new MenuEntry(this, levels[i].Key, position);
                             debug.Selected += levelSelected;
