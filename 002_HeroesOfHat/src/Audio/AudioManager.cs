@@ -907,10 +907,9 @@ namespace HeroesOfHat.Audio
             {
                 if (audioManager.audioLevels.ContainsKey(AudioManager.BUMBLEBEAR_ENVIRONMENT))
                 {
-                    // This scales the instance's current volume, not the effect setting, so the
-                    // result depends on whatever volume was last set on the instance. Starting
-                    // from 0.8, one call gives 0.8 × 0.2275 = 0.182.
-                    audioManager.soundBank[AudioManager.BUMBLEBEAR_ENVIRONMENT].Volume = audioManager.soundBank[AudioManager.BUMBLEBEAR_ENVIRONMENT].Volume * audioManager.audioLevels[AudioManager.BUMBLEBEAR_ENVIRONMENT];
+                    // This scales the effect setting, so with an effect volume of 0.8 each call
+                    // gives 0.8 × 0.2275 = 0.182.
+                    audioManager.soundBank[AudioManager.BUMBLEBEAR_ENVIRONMENT].Volume = GameConstants.SOUND_EFFECT_VOLUME * audioManager.audioLevels[AudioManager.BUMBLEBEAR_ENVIRONMENT];
                 }
                 audioManager.soundBank[AudioManager.BUMBLEBEAR_ENVIRONMENT].Play();
             }
@@ -928,7 +927,7 @@ namespace HeroesOfHat.Audio
             {
                 if (audioManager.audioLevels.ContainsKey(soundName))
                 {
-                    audioManager.soundBank[soundName].Volume = audioManager.audioLevels[soundName] * GameConstants.SOUND_EFFECT_VOLUME;
+                    audioManager.soundBank[soundName].Volume = MathHelper.Clamp(audioManager.audioLevels[soundName] * GameConstants.SOUND_EFFECT_VOLUME, 0.0f, 1.0f);
                 }
                 else
                 {
@@ -948,7 +947,7 @@ namespace HeroesOfHat.Audio
             {
                 if (audioManager.audioLevels.ContainsKey(soundName))
                 {
-                    audioManager.soundBank[soundName].Volume = audioManager.audioLevels[soundName] * GameConstants.SOUND_EFFECT_VOLUME;
+                    audioManager.soundBank[soundName].Volume = MathHelper.Clamp(audioManager.audioLevels[soundName] * GameConstants.SOUND_EFFECT_VOLUME, 0.0f, 1.0f);
                 }
                 else
                 {
@@ -971,7 +970,7 @@ namespace HeroesOfHat.Audio
                 }
                 if (audioManager.audioLevels.ContainsKey(soundName))
                 {
-                    audioManager.soundBank[soundName].Volume = audioManager.audioLevels[soundName] * GameConstants.SOUND_EFFECT_VOLUME;
+                    audioManager.soundBank[soundName].Volume = MathHelper.Clamp(audioManager.audioLevels[soundName] * GameConstants.SOUND_EFFECT_VOLUME, 0.0f, 1.0f);
                 }
                 else
                 {
