@@ -117,7 +117,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                 }
                 else if (this.enemyState == EnemyState.Charging) //If we are within range and the charge time was short enough we should transition straight to attacking.
                 {
-                    this.enemyState = EnemyState.Attacking;
+                    this.enemyState = EnemyState.Attacking_alt;
                 }
             }
 
@@ -152,8 +152,9 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                 // Knockback sign is the reverse of facing, so the push goes toward the berserker.
                 float pushForce = this.Facing == FacingDirection.Left ? MOVEMENT_SPEED : -MOVEMENT_SPEED;
                 LogicalStatusEffect lse = LogicalStatusEffect.KnockBack(StatusEffectRank.Harmful_Strong, pushForce, 0.5f);
-                // Damage is CHARGE_DAMAGE whether or not a charge came before it.
-                attack.SetValues(CHARGE_DAMAGE, this.velocity, new LogicalStatusEffect[] { lse });
+                // Damage is CHARGE_DAMAGE after a charge and ATTACK_DAMAGE otherwise.
+                float damage = state == EnemyState.Attacking_alt ? CHARGE_DAMAGE : ATTACK_DAMAGE;
+                attack.SetValues(damage, this.velocity, new LogicalStatusEffect[] { lse });
             }
 
             WorldManager.AddEntity(attack);
