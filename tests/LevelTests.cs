@@ -6,6 +6,7 @@ using System.Reflection;
 using CustomModelAnimation;
 using HeroesOfHat.Entity.Characters;
 using HeroesOfHat.Entity.Characters.Enemies;
+using HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies;
 using HeroesOfHat.Entity.Hats;
 using HeroesOfHat.Entity.Triggers;
 using HeroesOfHat.Levels;
@@ -114,6 +115,27 @@ namespace HeroesOfHat.Tests
         public void ForestTwoPlaysToTheFinish()
         {
             PlaysToTheFinish<ForestTwo>(typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+        }
+
+        /// <summary>
+        /// ForestTwo's bee, killed and fallen, is back at its start when the heroes run out of lives,
+        /// and patrols from there at its own height again once a hero comes near.
+        /// </summary>
+        [Fact]
+        public void AKilledBeePatrolsAgainWhenTheLevelRestarts()
+        {
+            Hero hero = Start(out ForestTwo level, typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
+            FlyingEnemy bee = Entities<FlyingEnemy>(level).Single();
+            level.WorldManager.moveEntity(hero, new Vector3(110, 24, 0));
+            bee.ApplyDamage(FlyingEnemy.HEALTH);
+            Assert.True(game.StepUntil(() => bee.Position.Y < bee.StartingPosition.Y - 1, 300));
+            hero.Lives = 0;
+            hero.Health = 0;
+            Assert.True(game.StepUntil(() => hero.Lives > 0, 10));
+            level.WorldManager.moveEntity(hero, new Vector3(110, 24, 0));
+            game.StepUntil(() => false, 60);
+            Assert.Equal(bee.StartingPosition.Y, bee.Position.Y, 0.01f);
+            Assert.True(bee.Position.X > bee.StartingPosition.X + 1);
         }
 
         /// <summary>

@@ -38,7 +38,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
             // are swapped.
             this.distance = (target - origin).Length();
             this.velocity = target - origin;
-            this.velocity.Normalize();
+            if (this.distance != 0)
+                this.velocity.Normalize();
             this.velocity = this.velocity * speed;
             this.Health = HEALTH;
             this.enemyState = EnemyState.Cycling;
@@ -151,7 +152,18 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
 
         public override void Respawn()
         {
+            // The base clears velocity and state, so the patrol velocity is taken first; a dead
+            // enemy gets back the one it had when it died.
+            Vector3 patrolVelocity = enemyState == EnemyState.Dead ? this.preDeathVelocity : this.velocity;
             base.Respawn();
+            this.velocity = patrolVelocity;
+            if (physicsGroup == PhysicsGroup.Free)
+            {
+                physicsGroup = PhysicsGroup.Kinematic;
+            }
+            this.Health = HEALTH;
+            this.enemyState = EnemyState.Cycling;
+            bbac.crossFadeToClip(BumbleBearAnimationState.Idle);
         }
 
         protected void CallBaseUpdate(GameTime gameTime)
