@@ -36,7 +36,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
 
             this.distance = (target - origin).Length();
             this.velocity = target - origin;
-            this.velocity.Normalize();
+            if (this.distance != 0)
+                this.velocity.Normalize();
             this.velocity = this.velocity * speed;
             this.Health = SHOOTING_HEALTH;
             this.enemyState = EnemyState.Cycling;
