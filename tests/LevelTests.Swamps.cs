@@ -97,7 +97,8 @@ namespace HeroesOfHat.Tests
         /// In Castle the dragon follows the hero to the near end of its flight box, under the first
         /// chandelier. An arrow from the ledge into that chandelier's trigger drops it on the dragon,
         /// three times as each chandelier rises back and the dragon comes round again; the third
-        /// kills it, and the finish it lays out ends the level.
+        /// kills it, and the finish it lays out ends the level. Heroes who run out of lives while
+        /// the dragon is down restart the fight at three hits, each of which still counts.
         /// </summary>
         [Fact]
         public void CastlesChandeliersKillTheDragonAndItsFinishEndsTheLevel()
@@ -107,13 +108,21 @@ namespace HeroesOfHat.Tests
             Chandelier first = Entities<Chandelier>(level).OrderBy(c => c.Position.X).First();
             Vector3 hanging = first.Position;
             Assert.Empty(Entities<LevelFinish>(level));
-            for (int hits = 1; hits <= 3; hits++)
+            void DropTheChandelier(int hitsLeft)
             {
                 level.WorldManager.moveEntity(hero, new Vector3(76, -10, 0));
                 Assert.True(game.StepUntil(() => Vector3.Distance(dragon.Position, new Vector3(98, -10, 0)) < 1
                     && first.physicsGroup == PhysicsGroup.Platform && first.Position.Y >= hanging.Y, 1200));
                 ShootFrom(level, hero, new Vector3(76, -10, 0), 1);
-                Assert.True(game.StepUntil(() => dragon.hitTimes == 3 - hits, 120));
+                Assert.True(game.StepUntil(() => dragon.hitTimes == hitsLeft, 120));
+            }
+            DropTheChandelier(2);
+            hero.Lives = 0;
+            hero.Health = 0;
+            Assert.True(game.StepUntil(() => dragon.hitTimes == 3, 120));
+            for (int hits = 1; hits <= 3; hits++)
+            {
+                DropTheChandelier(3 - hits);
             }
             Assert.Equal(0, Finish(level, hero).Count);
         }

@@ -198,8 +198,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
         protected override void HandleDeath()
         {
             base.ApplyDamage(0);
-            // hitFlag allows one hit per life; it is cleared only in Revive, so further chandelier
-            // contacts before then are ignored.
+            // hitFlag allows one hit per life; it is cleared in Revive and Respawn, so further
+            // chandelier contacts before then are ignored.
             if (!hitFlag && dragonState != DragonState.WaitingToRespawn)
             {
                 hitFlag = true;
@@ -230,13 +230,14 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
         }
 
         /// <summary>
-        /// Full reset back to three hits. hitFlag is not cleared here.
+        /// Full reset back to three hits. hitFlag is cleared here as well.
         /// </summary>
         public override void Respawn()
         {
             dragonState = DragonState.Flying;
             physicsGroup = PhysicsGroup.Kinematic;
             hitTimes = 3;
+            hitFlag = false;
         }
 
         /// <summary>
