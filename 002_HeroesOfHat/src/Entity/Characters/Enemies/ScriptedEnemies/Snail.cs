@@ -188,15 +188,16 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
                     case EnemyState.ChargingUP:
                         break;
                 }
+                float facingX;
                 if (heroInvolved)
                 {
                     if (he.Position.X < Position.X)
                     {
-                        this.currentDirection = Vector3.Left;
+                        facingX = -1.0f;
                     }
                     else
                     {
-                        this.currentDirection = Vector3.Right;
+                        facingX = 1.0f;
                     }
                 }
                 else
@@ -204,15 +205,16 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
                     // Without a hero, the direction is flipped to agree with the sign of the X
                     // velocity.
                     this.currentDirection = (currentDirection.X * velocity.X < 0) ? currentDirection * -1 : currentDirection;
+                    facingX = currentDirection.X;
                 }
-                if (currentDirection.X > 0)
+                if (facingX > 0)
                 {
                     this.Facing = FacingDirection.Right;
                     // These are unit quaternions: (0,1,0,0) is a half turn about Y, and (0,0,0,1)
                     // is the identity.
                     this.Rotation = new Quaternion(0f, 1.0f, 0f, 0f);
                 }
-                else if (currentDirection.X < 0)
+                else if (facingX < 0)
                 {
                     this.Facing = FacingDirection.Left;
                     this.Rotation = new Quaternion(0f, 0f, 0f, 1.0f);
