@@ -28,7 +28,7 @@ namespace HeroesOfHat.Tests
 
         /// <summary>
         /// In NewSwampOne a hero who walks into the first fly trap, inside the trigger around it, is
-        /// bitten and loses a life.
+        /// bitten and loses a life, but only after staying there for the trap's two second delay.
         /// </summary>
         [Fact]
         public void AFlyTrapBitesAHeroWhoEntersItsTrigger()
@@ -37,8 +37,9 @@ namespace HeroesOfHat.Tests
             VenusFlyTrap trap = Entities<VenusFlyTrap>(level).OrderBy(t => t.Position.X).First();
             int lives = hero.Lives;
             level.WorldManager.moveEntity(hero, trap.Position + new Vector3(-1.5f, 0, 0));
-            hero.velocity.X = 4;
-            Assert.True(game.StepUntil(() => hero.Lives < lives, 120));
+            System.Func<bool> bitten = () => { hero.velocity.X = 4; return hero.Lives < lives; };
+            Assert.False(game.StepUntil(bitten, 90));
+            Assert.True(game.StepUntil(bitten, 90));
         }
 
         /// <summary>

@@ -45,15 +45,19 @@ namespace HeroesOfHat.Entity.Characters.Enemies
             {
                 if(!collidingLastTime)
                 {
-                    // On the first frame of contact, ATTACK_DELAY is subtracted, taking a fresh 2
-                    // second cooldown down to 0. That allows an attack straight away on entry.
-                    enemyCooldownTime -= ATTACK_DELAY;
+                    // On the first frame of contact, the cooldown is set to a fresh ATTACK_DELAY,
+                    // so an attack only comes after the hero has stayed inside for the delay.
+                    enemyCooldownTime = ATTACK_DELAY;
                 }
             
                 enemyCooldownTime -= (float)gameTime.ElapsedGameTime.TotalSeconds;
-                // collidingLastTime is never reset, so only the first entry gets the upfront
-                // subtraction.
+                // collidingLastTime is cleared once contact ends, so every new entry restarts
+                // the cooldown.
                 collidingLastTime = true;
+            }
+            else
+            {
+                collidingLastTime = false;
             }
         }
 
@@ -100,6 +104,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                     Attack();
                     // Setting Health to 0 kills the hero outright, with no damage path in between.
                     hero.Health = 0;
+                    enemyCooldownTime = ATTACK_DELAY;
                 }
             }
         }
