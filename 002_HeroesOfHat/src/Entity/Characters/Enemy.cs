@@ -407,7 +407,7 @@ namespace HeroesOfHat.Entity.Characters
             Hero hero;
             // Returns Vector2.Zero when there is no hero. If the hero sits at the same X and Z,
             // Normalize yields NaN components.
-            FindAxisDistanceToClosestHero(out hero);
+            hero = FindClosestHero();
             Vector2 movement;
 
             if (hero != null)
