@@ -161,7 +161,8 @@ namespace HeroesOfHat.Tests
         }
 
         /// <summary>
-        /// A hero standing by ForestOne's knight, within its sword's reach, is swung at and loses health.
+        /// A hero standing by ForestOne's knight, within its sword's reach, is swung at and loses the
+        /// swing's 3 health, unraised outside hardcore.
         /// </summary>
         [Fact]
         public void AKnightNextToTheHeroSwingsAndHurtsHim()
@@ -170,6 +171,7 @@ namespace HeroesOfHat.Tests
             Melee knight = Entities<Melee>(level).Single();
             level.WorldManager.moveEntity(hero, knight.Position + new Vector3(1, 0, 0));
             Assert.True(game.StepUntil(() => hero.Health < HoHConstants.GameConstants.HERO_STARTING_HEALTH, 120));
+            Assert.Equal(HoHConstants.GameConstants.HERO_STARTING_HEALTH - 3, hero.Health, 0.001f);
         }
 
         [Fact]

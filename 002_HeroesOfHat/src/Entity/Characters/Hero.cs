@@ -409,7 +409,7 @@ namespace HeroesOfHat.Entity.Characters
             if (GameConstants.HardcoreMode)
                 base.ApplyDamage(damage * 1.2f);
             else
-                base.ApplyDamage(damage * 1.2f);
+                base.ApplyDamage(damage);
 
             AudioManager.PlayDutchSound();
 
