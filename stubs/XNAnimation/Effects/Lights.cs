@@ -6,7 +6,7 @@ namespace XNAnimation.Effects
 {
     /// <summary>
     /// How many lights shade a SkinnedModel. The callers spell "no light" as None or Zero and "light 0
-    /// on" as One, PointLight0, Directional0 or default(EnabledLights).
+    /// on" as One, PointLight0 or Directional0.
     /// </summary>
     public enum EnabledLights
     {

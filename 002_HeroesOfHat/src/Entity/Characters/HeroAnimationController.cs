@@ -249,7 +249,7 @@ namespace HeroesOfHat.Entity.Characters
                 this.skinnedModel.DiffuseColor = new Vector3(0.8f);
             this.skinnedModel.AmbientLightColor = Vector3.One;
             this.skinnedModel.LightEnabled = true;
-            this.skinnedModel.EnabledLights = default(EnabledLights);
+            this.skinnedModel.EnabledLights = EnabledLights.One;
             // A single white point light is placed at a fixed position.
             this.skinnedModel.PointLights[0].Color = Vector3.One;
             this.skinnedModel.PointLights[0].Position = pointlightspos;
