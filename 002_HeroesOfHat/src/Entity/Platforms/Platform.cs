@@ -103,13 +103,13 @@ namespace HeroesOfHat.Entity.Platforms
                     case BounceEffect.Wiggle:
                         // Wiggle peaks at 0.8 radians about Z and fades.
                         transform = Matrix.CreateScale(Scale) * Matrix.CreateFromQuaternion(Rotation);
-                        transform = transform * Matrix.CreateRotationZ((float)(0.8 * Math.Sin(bounceDT)/bounceDT));
+                        transform = transform * Matrix.CreateRotationZ((float)(0.8 * (bounceDT == 0 ? 1 : Math.Sin(bounceDT) / bounceDT)));
                         transform.Translation = Position;                   
                         break;
                     case BounceEffect.Squish:
                         bounceDT = (gameTime.TotalGameTime.TotalSeconds - bounceOffset) * 15;
                         // Squish stretches Y by up to 120% and settles back to 1.
-                        transform = Matrix.CreateScale(Scale * new Vector3(1, 1 + (float)(1.2f * Math.Sin(bounceDT) / bounceDT), 1));
+                        transform = Matrix.CreateScale(Scale * new Vector3(1, 1 + (float)(1.2f * (bounceDT == 0 ? 1 : Math.Sin(bounceDT) / bounceDT)), 1));
                         transform = transform * Matrix.CreateFromQuaternion(Rotation);
                         transform.Translation = Position;             
                         break;
