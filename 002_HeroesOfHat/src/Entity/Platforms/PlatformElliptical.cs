@@ -52,6 +52,7 @@ namespace HeroesOfHat.Entity.Platforms
 
             // Perpendicular to a in the plane of a and pos, for the minor axis.
             b = Vector3.Cross(a, Vector3.Cross(a, relpos));
+            if (b.LengthSquared() > 0) b.Normalize();
             a *= eccentricity;
             // Minor axis = sqrt(major² − focal²), e.g. 5 and 3 give 4.
             b *= (float)Math.Sqrt((eccentricity * eccentricity) - (lengthSquared * lengthSquared));
