@@ -129,7 +129,8 @@ namespace HeroesOfHat.Entity.Platforms
                         if (onPos != null)
                         {
                             this.endPos = onPos.end;
-                            this.velocity = Vector3.Normalize(onPos.end - onPos.start) * this.speed;
+                            Vector3 toEnd = onPos.end - this.oldPos;
+                            this.velocity = toEnd == Vector3.Zero ? Vector3.Zero : Vector3.Normalize(toEnd) * this.speed;
                             this.switchStack.Push(trigger);
                         }
                         else if (others != null)
@@ -147,7 +148,8 @@ namespace HeroesOfHat.Entity.Platforms
                     if (onPos != null)
                     {
                         this.endPos = onPos.end;
-                        this.velocity = Vector3.Normalize(onPos.end - onPos.start) * this.speed;
+                        Vector3 toEnd = onPos.end - this.oldPos;
+                        this.velocity = toEnd == Vector3.Zero ? Vector3.Zero : Vector3.Normalize(toEnd) * this.speed;
                         this.switchStack.Push(trigger);
                     }
                     else if (others != null)
