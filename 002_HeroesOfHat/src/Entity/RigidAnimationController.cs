@@ -75,6 +75,11 @@ namespace HeroesOfHat.Entity
             {
                 meshTransforms = rigidPlayer.GetBoneTransforms();
             }
+            else
+            {
+                meshTransforms = new Matrix[model.Bones.Count];
+                model.CopyAbsoluteBoneTransformsTo(meshTransforms);
+            }
             
             foreach (ModelMesh mesh in model.Meshes)
             {
@@ -84,8 +89,8 @@ namespace HeroesOfHat.Entity
                     effect.Projection = projectionMatrix;
                     effect.View = viewMatrix;
 
-                    // Without a player the effects keep whatever World matrix they already had, so
-                    // modelTransform is not applied.
+                    // Without a player the model's own absolute bone transforms are used, so
+                    // modelTransform is still applied.
                     if (meshTransforms != null)
                     {
                         // Bone transforms come first and modelTransform last, so each mesh is
