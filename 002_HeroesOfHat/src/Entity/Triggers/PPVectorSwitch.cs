@@ -64,9 +64,8 @@ namespace HeroesOfHat.Entity.Triggers
                     // of the specified clip.
                     rigidRootClip = data.RootAnimationClips["Take 001"];
                     rigidRootPlayer = new RootAnimationPlayer();
-                    // rigidClip is still unassigned at this point, so the root player is started
-                    // with a null clip.
-                    rigidRootPlayer.StartClip(rigidClip, 0, 1, false, 1, TimeSpan.Zero);
+                    // The root player is started with the root clip loaded above.
+                    rigidRootPlayer.StartClip(rigidRootClip, 0, 1, false, 1, TimeSpan.Zero);
                 }
 
                 // This block animates the rigid body transformations of the model.
