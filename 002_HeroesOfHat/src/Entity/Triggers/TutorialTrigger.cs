@@ -37,7 +37,7 @@ namespace HeroesOfHat.Entity.Triggers
                         break;
                     case TriggerTutorialType.Archer_ShootArrow:
                         tutorial = archerShootArrow;
-                        totalSteps = 3;
+                        totalSteps = 2;
                         break;
                     case TriggerTutorialType.Jester_Jump:
                         tutorial = jesterJump;
