@@ -117,7 +117,7 @@ namespace HeroesOfHat.Entity
             // vectors on same line (inverse)
             if (Math.Abs(dot + 1.0f) < 0.000001f)
             {
-                return new Quaternion(Vector3.Forward, MathHelper.Pi);
+                return Quaternion.CreateFromAxisAngle(Vector3.Forward, MathHelper.Pi);
             }
 
             // vectors are the same line
