@@ -43,6 +43,14 @@ namespace Microsoft.Xna.Framework.Media
         }
 
         /// <summary>
+        /// Stops playback; State is Stopped until the next Play.
+        /// </summary>
+        public void Stop()
+        {
+            video = null;
+        }
+
+        /// <summary>
         /// The current frame: black, at the video's size. One texture is kept and reused while the
         /// size stays the same.
         /// </summary>

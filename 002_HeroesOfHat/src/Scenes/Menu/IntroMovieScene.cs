@@ -57,6 +57,15 @@ namespace HeroesOfHat.Scenes.Menu
             player.IsLooped = true;
         }
 
+        /// <summary>
+        /// Stops the video when the scene is removed, whether it ended or was skipped.
+        /// </summary>
+        public override void UnloadContent()
+        {
+            player.Stop();
+            base.UnloadContent();
+        }
+
         public override void HandleInput(GameTime gameTime)
         {
             skipToSplashScreen();
