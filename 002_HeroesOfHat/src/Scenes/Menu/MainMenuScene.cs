@@ -278,7 +278,8 @@ namespace HeroesOfHat.Scenes.Menu
         void PlaySelection(IAsyncResult result)
         {
             StorageDeviceSelection(result);
-            sceneManager.MenuBackgroundScene.playMenuEntrySelected();
+            if (sceneManager.MenuBackgroundScene != null)
+                sceneManager.MenuBackgroundScene.playMenuEntrySelected();
             controllingPlayer.settings.Load(
                 delegate(bool ok)
                 {
