@@ -212,9 +212,10 @@ namespace HeroesOfHat.StateManagement
 
             owner.StorageDevice.BeginOpenContainer("HeroesOfHat", delegate(IAsyncResult result)
             {
-                var container = owner.StorageDevice.EndOpenContainer(result);
+                StorageContainer container = null;
                 try
                 {
+                    container = owner.StorageDevice.EndOpenContainer(result);
                     if (container.FileExists(SAVE_FILE_NAME))
                     {
                         // The old file is deleted first, so a failed write leaves no save at all.
@@ -237,7 +238,10 @@ namespace HeroesOfHat.StateManagement
                 }
                 catch
                 {
-                    container.Dispose();
+                    if (container != null)
+                    {
+                        container.Dispose();
+                    }
                     cb.Invoke(false);
                 }
             }, null);
@@ -253,9 +257,10 @@ namespace HeroesOfHat.StateManagement
 
             owner.StorageDevice.BeginOpenContainer("HeroesOfHat", delegate(IAsyncResult result)
             {
-                var container = owner.StorageDevice.EndOpenContainer(result);
+                StorageContainer container = null;
                 try
                 {
+                    container = owner.StorageDevice.EndOpenContainer(result);
                     // A missing file reports false and leaves the current in-memory state
                     // unchanged.
                     if (!container.FileExists(SAVE_FILE_NAME))
@@ -286,7 +291,10 @@ namespace HeroesOfHat.StateManagement
                 }
                 catch
                 {
-                    container.Dispose();
+                    if (container != null)
+                    {
+                        container.Dispose();
+                    }
                     cb.Invoke(false);
                 }
             }, null);
