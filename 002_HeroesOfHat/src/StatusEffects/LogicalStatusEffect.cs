@@ -176,11 +176,11 @@ namespace HeroesOfHat.StatusEffects
     
         private static bool behavior_Glide(WorldEntity entity, ref Vector3 data, GameTime gameTime)
         {
-            // Only acts while falling. Any fall speed below the glide value is replaced with
+            // Only acts while falling. Any fall faster than the glide value is replaced with
             // -data.Y; e.g. with data.Y = 2, a velocity of -5 becomes -2.
             if (entity.velocity.Y < 0)
             {
-                entity.velocity.Y = entity.velocity.Y < data.Y ? -data.Y : entity.velocity.Y;
+                entity.velocity.Y = entity.velocity.Y < -data.Y ? -data.Y : entity.velocity.Y;
             }
             return false;
         }
