@@ -171,6 +171,11 @@ namespace HeroesOfHat.UI
             {
                 return; //Failed to pass priority - Ignore Command
             }
+            if (expression == GoblinExpression.Pain && Expression != GoblinExpression.Pain)
+            {
+                previousExpression = Expression;
+                previousExpressionData = expressionData;
+            }
             expressionData = controller;
             Expression = expression;
         }
