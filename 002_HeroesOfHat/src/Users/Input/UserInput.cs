@@ -368,7 +368,8 @@ namespace HeroesOfHat.Users.Input
             {
                 // The finished hold length is kept for GetLastHoldTime and the running counter
                 // restarts at zero.
-                lastEndingHoldTimes[key] = holdTimes[key];
+                if (IsReleased(button))
+                    lastEndingHoldTimes[key] = holdTimes[key];
                 holdTimes[key] = 0.0f;
                 return false;
             }
@@ -470,6 +471,7 @@ namespace HeroesOfHat.Users.Input
             // The rate is the reciprocal of the time for a full 0 to 1 swing, so a transitionTime
             // of 0.5 gives 2 per second; a zero time gives an infinite rate that reaches the
             // target in one frame.
+            cvPulse[playerIndex] = false;
             cvTransitionRate[playerIndex] = 1.0f / transitionTime;
 
             Vector2 old = cvTargetIntensity[playerIndex];
@@ -484,6 +486,7 @@ namespace HeroesOfHat.Users.Input
 
         public void SetVibration(float leftTargetIntensity, float rightTargetIntensity)
         {
+            cvPulse[playerIndex] = false;
             cvTransitionRate[playerIndex] = 1 / DEFAULT_TRANSISTION_TIME;
 
             Vector2 old = cvTargetIntensity[playerIndex];
