@@ -46,7 +46,7 @@ namespace HeroesOfHat.Entity.Triggers
                 {
                     rigidRootClip = modelData.RootAnimationClips["Take 001"];
                     rigidRootPlayer = new RootAnimationPlayer();
-                    rigidRootPlayer.StartClip(rigidClip, 0, 1, false, 1f, new TimeSpan(0));
+                    rigidRootPlayer.StartClip(rigidRootClip, 0, 1, false, 1f, new TimeSpan(0));
                 }
 
                 if (modelData.ModelAnimationClips != null && modelData.ModelAnimationClips.ContainsKey("Take 001"))
