@@ -66,9 +66,7 @@ namespace HeroesOfHat.Entity.Triggers
                 {
                     this.rigidRootClip = data.RootAnimationClips["Take 001"];
                     this.rigidRootPlayer = new RootAnimationPlayer();
-                    // This starts the player with rigidClip, which is still null at this point
-                    // because it is only assigned in the block below.
-                    this.rigidRootPlayer.StartClip(this.rigidClip, 100, 101, false, 1f, TimeSpan.Zero);
+                    this.rigidRootPlayer.StartClip(this.rigidRootClip, 100, 101, false, 1f, TimeSpan.Zero);
                     this.rigidRootPlayer.PauseClip();
                 }
                 if (data.ModelAnimationClips != null && data.ModelAnimationClips.ContainsKey("Take 001"))
