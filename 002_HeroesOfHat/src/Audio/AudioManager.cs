@@ -131,7 +131,7 @@ namespace HeroesOfHat.Audio
         private static AudioManager audioManager = null;
         private int arrowMod;
         private int platformArrowMod;
-        private int turrettMod;
+        private int turretMod;
         private int fireMod;
         private int mushroomMod;
         private int platformMod;
@@ -178,7 +178,7 @@ namespace HeroesOfHat.Audio
             // variant.
             audioManager.arrowMod = -1; //We'll use this to determine if we shoudl play the next arrow sound - we don;t want arrow sounds sounding on top of each other
             audioManager.platformArrowMod = -1; //We'll use this to determine if we shoudl play the next arrow sound - we don;t want arrow sounds sounding on top of each other
-            audioManager.turrettMod = -1;//same as above
+            audioManager.turretMod = -1;//same as above
             audioManager.fireMod = -1;//same as above
             audioManager.mushroomMod = -1;
             audioManager.platformMod = -1;
@@ -793,20 +793,20 @@ namespace HeroesOfHat.Audio
             }
         }
 
-        public static void PlayTurrettSound()
+        public static void PlayTurretSound()
         {
             // Cycles through the four turret variants.
-            audioManager.turrettMod = (audioManager.turrettMod + 1) % 4;
+            audioManager.turretMod = (audioManager.turretMod + 1) % 4;
             String soundName;
-            if (audioManager.turrettMod == 0)
+            if (audioManager.turretMod == 0)
             {
                 soundName = AudioManager.TURRET_ONE;
             }
-            else if (audioManager.turrettMod == 1)
+            else if (audioManager.turretMod == 1)
             {
                 soundName = AudioManager.TURRET_TWO;
             }
-            else if(audioManager.turrettMod == 2)
+            else if(audioManager.turretMod == 2)
             {
                 soundName = AudioManager.TURRET_THREE;
             }

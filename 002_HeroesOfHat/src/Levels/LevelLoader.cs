@@ -273,9 +273,9 @@ namespace HeroesOfHat.Levels
                                     toLink[vectorSwitch] = System.Text.RegularExpressions.Regex.Split(root.Element("Links").Value, "\\s*,\\s*");
                                     break;
                                 case "KeyZoneTrigger":
-                                    KeyZoneTrigger keyZonerigger = new KeyZoneTrigger(model, position, rotation, scale, level.WorldManager);
-                                    level.WorldManager.AddEntity(keyZonerigger);
-                                    toLink[keyZonerigger] = System.Text.RegularExpressions.Regex.Split(root.Element("Links").Value, "\\s*,\\s*");
+                                    KeyZoneTrigger keyZoneTrigger = new KeyZoneTrigger(model, position, rotation, scale, level.WorldManager);
+                                    level.WorldManager.AddEntity(keyZoneTrigger);
+                                    toLink[keyZoneTrigger] = System.Text.RegularExpressions.Regex.Split(root.Element("Links").Value, "\\s*,\\s*");
                                     break;
                                 case "ArrowSwitch":
                                     ArrowSwitch arrowSwitch = new ArrowSwitch(model, position, rotation, scale, level.WorldManager);
@@ -304,11 +304,11 @@ namespace HeroesOfHat.Levels
                                     level.WorldManager.AddEntity(ladder);
                                     break;
                                 case "LadderBackForth":
-                                    string[] velLAdderCoords = root.Element("Velocity").Value.Split(',');
-                                    Vector3 velLadderPoint = new Vector3(Convert.ToSingle(velLAdderCoords[0], System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(velLAdderCoords[1], System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(velLAdderCoords[2], System.Globalization.CultureInfo.InvariantCulture));
+                                    string[] ladderVelocityCoords = root.Element("Velocity").Value.Split(',');
+                                    Vector3 ladderVelocity = new Vector3(Convert.ToSingle(ladderVelocityCoords[0], System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(ladderVelocityCoords[1], System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(ladderVelocityCoords[2], System.Globalization.CultureInfo.InvariantCulture));
                                     string[] endPositionCoords = root.Element("EndPosition").Value.Split(',');
                                     Vector3 endPositionPoint = new Vector3(Convert.ToSingle(endPositionCoords[0], System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(endPositionCoords[1], System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(endPositionCoords[2], System.Globalization.CultureInfo.InvariantCulture));
-                                    LadderBackForth ladderBackForth = new LadderBackForth(model, position, rotation, scale, level.WorldManager, velLadderPoint, endPositionPoint);
+                                    LadderBackForth ladderBackForth = new LadderBackForth(model, position, rotation, scale, level.WorldManager, ladderVelocity, endPositionPoint);
                                     level.WorldManager.AddEntity(ladderBackForth);
                                     break;
                                 case "SkeletonKey":
@@ -657,14 +657,14 @@ namespace HeroesOfHat.Levels
                                     break;
                                 case "PlatformIncrement":
                                     string[] incStartVelCoords = root.Element("SwitchedVelocity").Value.Split(',');
-                                    Vector3 pFincStartVelocity = new Vector3(Convert.ToSingle(incStartVelCoords[0], System.Globalization.CultureInfo.InvariantCulture),
+                                    Vector3 incrementStartVelocity = new Vector3(Convert.ToSingle(incStartVelCoords[0], System.Globalization.CultureInfo.InvariantCulture),
                                                                        Convert.ToSingle(incStartVelCoords[1], System.Globalization.CultureInfo.InvariantCulture),
                                                                        Convert.ToSingle(incStartVelCoords[2], System.Globalization.CultureInfo.InvariantCulture));
                                     string[] incVelCoords = root.Element("Increment").Value.Split(',');
-                                    Vector3 pFincVelocity = new Vector3(Convert.ToSingle(incVelCoords[0], System.Globalization.CultureInfo.InvariantCulture),
+                                    Vector3 incrementVelocity = new Vector3(Convert.ToSingle(incVelCoords[0], System.Globalization.CultureInfo.InvariantCulture),
                                                                           Convert.ToSingle(incVelCoords[1], System.Globalization.CultureInfo.InvariantCulture),
                                                                           Convert.ToSingle(incVelCoords[2], System.Globalization.CultureInfo.InvariantCulture));
-                                    PlatformIncrement pInc = new PlatformIncrement(model, position, rotation, scale, level.WorldManager, pFincStartVelocity, pFincVelocity);
+                                    PlatformIncrement pInc = new PlatformIncrement(model, position, rotation, scale, level.WorldManager, incrementStartVelocity, incrementVelocity);
                                     if (id != null) dictionary.Add(id, pInc);
                                     platform = pInc;
                                     break;

@@ -254,11 +254,11 @@ namespace HeroesOfHat.Scenes
             // utilizing field of view, aspect ratio, and clipping planes.
 
 
-            float fow = (float)Math.PI / 2.0f; // how wide the FOV will be in radians.
+            float fieldOfView = (float)Math.PI / 2.0f; // how wide the FOV will be in radians.
             float aspectRatio = sceneManager.GraphicsDevice.Viewport.AspectRatio;
             float clippingPlaneMinDistance = 0.5f;
             float clippingPlaneMaxDistance = 200.0f;
-            projectionMatrix = Matrix.CreatePerspectiveFieldOfView(fow,
+            projectionMatrix = Matrix.CreatePerspectiveFieldOfView(fieldOfView,
                                                         aspectRatio,
                                                         clippingPlaneMinDistance,
                                                         clippingPlaneMaxDistance);
@@ -502,7 +502,7 @@ namespace HeroesOfHat.Scenes
                                             viewport.TitleSafeArea.Y + 300,
                                             350,
                                             85);
-                Rectangle diarectorEnclosure = new Rectangle(viewport.TitleSafeArea.X + 100,
+                Rectangle directorEnclosure = new Rectangle(viewport.TitleSafeArea.X + 100,
                                             viewport.TitleSafeArea.Y + 390,
                                             350,
                                             100);
@@ -527,7 +527,7 @@ namespace HeroesOfHat.Scenes
                                             HoHConstants.DisplayConstants.PAPER_BROWN_DARK);
                 spriteBatch.Draw(sceneManager.textureList[9], levelenclosure, null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 0f);
                 spriteBatch.Draw(sceneManager.textureList[10], artistenclosure, null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 0f);
-                spriteBatch.Draw(sceneManager.textureList[11], diarectorEnclosure, null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 0f);
+                spriteBatch.Draw(sceneManager.textureList[11], directorEnclosure, null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 0f);
                 spriteBatch.End();
 
                 spriteBatch.GraphicsDevice.DepthStencilState = stencil;

@@ -40,7 +40,7 @@ namespace HeroesOfHat.StateManagement
         public List<Texture2D> textureList;
         public Video video;
         public List<HeroAnimationController> modelAnimationList;
-        bool isIntitialized;
+        bool isInitialized;
         #endregion
 
         #region Constructor
@@ -69,7 +69,7 @@ namespace HeroesOfHat.StateManagement
 
             // Set only after base.Initialize has run LoadContent, so scenes added during
             // LoadContent are not given LoadContent by AddScene here.
-            this.isIntitialized = true;
+            this.isInitialized = true;
         }
 
         protected override void LoadContent()
@@ -234,7 +234,7 @@ namespace HeroesOfHat.StateManagement
         public void AddScene(Scene scene)
         {
             // If we have a graphics device, tell the scene to load.
-            if (isIntitialized)
+            if (isInitialized)
             {
                 // Scenes added before initialization are not given LoadContent here.
                 scene.LoadContent();
@@ -280,7 +280,7 @@ namespace HeroesOfHat.StateManagement
         private void removeScene(Scene scene)
         {
             //If we have a graphics device, tell the screen to unload content
-            if (isIntitialized)
+            if (isInitialized)
             {
                 scene.UnloadContent();
             }

@@ -105,7 +105,7 @@ namespace HeroesOfHat.Utility
             }
         }
 
-        public List<TextLine> getTexLines
+        public List<TextLine> TextLines
         {
             get { return mTextLines; }
             set { mTextLines = value; }

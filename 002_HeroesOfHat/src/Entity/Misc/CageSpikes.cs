@@ -148,7 +148,7 @@ namespace HeroesOfHat.Entity.Misc
                 {
                     // A hero already tracked is not added twice, but the initial damage still
                     // applies on every entry.
-                    if (!cntns((Hero)cause))
+                    if (!ContainsHero((Hero)cause))
                     {
                         heroObjects h = new heroObjects();
                         h.h = (Hero)cause;
@@ -201,7 +201,7 @@ namespace HeroesOfHat.Entity.Misc
           /// </summary>
           /// <param name="cause">The hero.</param>
           /// <returns>Whether the list contains the hero.</returns>
-        public bool cntns(Hero cause){
+        public bool ContainsHero(Hero cause){
             // Compares by reference, so it matches only the same Hero instance.
             foreach (heroObjects i in this.heroesInFire)
             {

@@ -147,7 +147,7 @@ namespace HeroesOfHat.Entity.Misc
             {
                 // A duplicate entry would double the damage over time, so a hero is added at most
                 // once.
-                if (!cntns(cause))
+                if (!ContainsHero(cause))
                 {
                     heroObjects hu = new heroObjects();
                     hu.h = h;
@@ -184,7 +184,7 @@ namespace HeroesOfHat.Entity.Misc
 
 
         //Hero collection management subroutines.
-        public bool cntns(WorldEntity cause) // Contains
+        public bool ContainsHero(WorldEntity cause) // Contains
         {
             foreach (heroObjects h in heroesInFire)
             {

@@ -162,7 +162,7 @@ namespace HeroesOfHat.Entity.Misc
             {
                 // A hero already in the list keeps their current tick timer instead of getting a
                 // second entry.
-                if (!(cntns(cause)))
+                if (!(ContainsHero(cause)))
                 {
                     heroObjects ho = new heroObjects();
                     ho.h = h;
@@ -239,7 +239,7 @@ namespace HeroesOfHat.Entity.Misc
         }
         //returns true if the Hero cause is contained in the list of heroesInFire
         //if not, false
-        public bool cntns(WorldEntity cause)
+        public bool ContainsHero(WorldEntity cause)
         {
             // Matches by reference against the stored hero.
             foreach (heroObjects h in heroesInFire)

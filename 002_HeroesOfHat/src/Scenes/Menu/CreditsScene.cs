@@ -167,7 +167,7 @@ namespace HeroesOfHat.Scenes.Menu
                 // Scrolling happens during drawing, so the speed follows the frame rate: 1.65
                 // pixels per frame, about 99 per second at 60 fps. Each line stops at y = 10, so
                 // finished lines pile up there.
-                foreach (TextLine line in textBlock.getTexLines)
+                foreach (TextLine line in textBlock.TextLines)
                 {
                     line.Position.Y -= textScrollSpeed;
                     if (line.Position.Y <= 10)

@@ -149,7 +149,7 @@ namespace HeroesOfHat.Scenes.Menu
             var previousAlphaState = spriteBatch.GraphicsDevice.BlendState;
             // Device states are saved first so they can be put back after this scene changes the
             // blend mode.
-            var previousDephtState = spriteBatch.GraphicsDevice.DepthStencilState;
+            var previousDepthState = spriteBatch.GraphicsDevice.DepthStencilState;
 
             // Set before Begin; SpriteBatch.Begin with no arguments applies its own default blend
             // state, so this value may not affect the batch.
@@ -210,7 +210,7 @@ namespace HeroesOfHat.Scenes.Menu
             spriteBatch.End();
                 #endregion
 
-            spriteBatch.GraphicsDevice.DepthStencilState = previousDephtState;
+            spriteBatch.GraphicsDevice.DepthStencilState = previousDepthState;
             spriteBatch.GraphicsDevice.BlendState = previousAlphaState;
             }
 

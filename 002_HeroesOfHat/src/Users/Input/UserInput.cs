@@ -13,7 +13,7 @@ namespace HeroesOfHat.Users.Input
     /// </summary>
     public class UserInput
     {
-        private static readonly float DEFAULT_TRANSISTION_TIME = 0.25f;
+        private static readonly float DEFAULT_TRANSITION_TIME = 0.25f;
 
         public enum VibrationLevel
         {
@@ -487,7 +487,7 @@ namespace HeroesOfHat.Users.Input
         public void SetVibration(float leftTargetIntensity, float rightTargetIntensity)
         {
             cvPulse[playerIndex] = false;
-            cvTransitionRate[playerIndex] = 1 / DEFAULT_TRANSISTION_TIME;
+            cvTransitionRate[playerIndex] = 1 / DEFAULT_TRANSITION_TIME;
 
             Vector2 old = cvTargetIntensity[playerIndex];
             cvTargetIntensity[playerIndex].X = leftTargetIntensity;
@@ -499,7 +499,7 @@ namespace HeroesOfHat.Users.Input
         public void PlayPulse(float leftTargetIntensity, float rightTargetIntensity)
         {
             cvPulse[playerIndex] = true;
-            cvTransitionRate[playerIndex] = 1 / DEFAULT_TRANSISTION_TIME;
+            cvTransitionRate[playerIndex] = 1 / DEFAULT_TRANSITION_TIME;
             Vector2 old = cvTargetIntensity[playerIndex];
             cvTargetIntensity[playerIndex].X = leftTargetIntensity;
             cvTargetIntensity[playerIndex].Y = rightTargetIntensity;
@@ -522,7 +522,7 @@ namespace HeroesOfHat.Users.Input
         public void EndVibration()
         {
             cvPulse[playerIndex] = false;
-            cvTransitionRate[playerIndex] = 1 / DEFAULT_TRANSISTION_TIME;
+            cvTransitionRate[playerIndex] = 1 / DEFAULT_TRANSITION_TIME;
             cvTargetIntensity[playerIndex] = Vector2.Zero;
             cvMode[playerIndex] = -Vector2.One;
         }

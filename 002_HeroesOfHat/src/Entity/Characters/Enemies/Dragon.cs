@@ -1695,9 +1695,9 @@ namespace HeroesOfHat.Entity.Characters.Enemies
         /// </summary>
         private void EndGame()
         {
-            Model lfm = WorldManager.level.Content.Load<Model>("Models/level_finish_trigger");
-            LevelFinish lffg = new LevelFinish(lfm, new Vector3(0, 0, 0), Quaternion.Identity, Vector3.One, WorldManager);
-            WorldManager.AddEntity(lffg);
+            Model levelFinishModel = WorldManager.level.Content.Load<Model>("Models/level_finish_trigger");
+            LevelFinish levelFinish = new LevelFinish(levelFinishModel, new Vector3(0, 0, 0), Quaternion.Identity, Vector3.One, WorldManager);
+            WorldManager.AddEntity(levelFinish);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
             // The sound plays only when a hero is within 25 units, so distant turrets stay silent.
             if(IsAHeroInRange(25))
             {
-                AudioManager.PlayTurrettSound();
+                AudioManager.PlayTurretSound();
             }
         }
 
