@@ -139,7 +139,7 @@ namespace HeroesOfHat.Tests
         public void BossLevelEndsInTheFinishTheDragonFightLeaves()
         {
             Hero hero = Start(out BossLevel level, typeof(ArcherHat), typeof(JesterHat), typeof(DragonHat));
-            Dragon dragon = level.Drag;
+            Dragon dragon = level.Dragon;
             level.WorldManager.moveEntity(hero, new Vector3(-10, 0, 0));
             Assert.True(game.StepUntil(() => dragon.CurrentPhase == FightPhaseState.FirstAir && dragon.StartFight, 3600));
             int lives = hero.Lives;

@@ -350,7 +350,7 @@ namespace HeroesOfHat.Levels
                                     break;
                                 case "Chest":
                                     var contents = root.Element("Contents").Value;
-                                    var up = level.Content.Load<Model>("Models/" + contents);
+                                    var hatModel = level.Content.Load<Model>("Models/" + contents);
                                     // The chest's Contents must name both a hat class and a model
                                     // under Models/. An unknown class name skips the chest
                                     // entirely, but the model has already been loaded.
@@ -360,8 +360,8 @@ namespace HeroesOfHat.Levels
                                     // hero and a content manager in that order. The hero is null
                                     // because no one owns the hat yet.
                                     ConstructorInfo ci = t.GetConstructors()[0];
-                                    var heartUp = (Hat)ci.Invoke(new object[] { up, null, level.Content });
-                                    var chest = new Chest(heartUp, model, position, rotation, scale, level.WorldManager);
+                                    var chestHat = (Hat)ci.Invoke(new object[] { hatModel, null, level.Content });
+                                    var chest = new Chest(chestHat, model, position, rotation, scale, level.WorldManager);
                                     level.WorldManager.AddEntity(chest);
                                     if (id != null) dictionary.Add(id, chest);
                                     break;

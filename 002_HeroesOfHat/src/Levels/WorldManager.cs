@@ -350,9 +350,9 @@ namespace HeroesOfHat.Levels
             float collidingHeight = botCollision.Y;
             // The ray starts at the predicted foot point and points back along the motion, so it
             // hits a surface crossed during this frame.
-            Ray Ray = new Ray(botCollision, -B.velocity);
+            Ray ray = new Ray(botCollision, -B.velocity);
             collisionDistance = RayIntersection.
-                RayIntersectsModel(Ray, A.model, A.Transform, t);
+                RayIntersectsModel(ray, A.model, A.Transform, t);
             // A hit only counts within 0.3 units; NaN means nothing was hit.
             if (!float.IsNaN(collisionDistance) && collisionDistance < 0.3f)
             {
@@ -412,9 +412,9 @@ namespace HeroesOfHat.Levels
             float collisionDistance;
             Vector3 botCollision = B.CollisionPoint;
             botCollision += B.velocity * (float)gameTime.ElapsedGameTime.TotalSeconds;
-            Ray Ray = new Ray(botCollision, -B.velocity);
+            Ray ray = new Ray(botCollision, -B.velocity);
             collisionDistance = RayIntersection.
-                RayIntersectsModel(Ray, A.model, A.Transform, t);
+                RayIntersectsModel(ray, A.model, A.Transform, t);
             if (!float.IsNaN(collisionDistance) && collisionDistance < 0.3f)
             {
                 if (t.normal.Y > 0.5f)

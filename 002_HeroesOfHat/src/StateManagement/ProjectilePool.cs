@@ -21,7 +21,7 @@ namespace HeroesOfHat.StateManagement
     class ProjectilePool
     {
         private LinkedList<Projectile> mempool;
-        private Type factory;
+        private Type projectileType;
 
         private static Dictionary<Type, String> modelNames = new Dictionary<Type, string>()
         {
@@ -44,15 +44,15 @@ namespace HeroesOfHat.StateManagement
                 throw new System.InvalidOperationException("I WARNED YOU ABOUT PROJECTILES BRO");
             }
 
-            factory = projectileClass;
+            projectileType = projectileClass;
             mempool = new LinkedList<Projectile>();
             for (int count = 0; count < capacity; ++count)
             {
-                Projectile p = (Projectile) (factory.GetConstructor(new Type[] { }).Invoke(new object[] { }));
+                Projectile p = (Projectile) (projectileType.GetConstructor(new Type[] { }).Invoke(new object[] { }));
                 p.WorldManager = engine;
                 // Types not in the table get no model, and Acquire then marks them ethereal.
-                if(modelNames.ContainsKey(factory)) {
-                    p.Model = engine.level.Content.Load < Model >(modelNames[factory]);
+                if(modelNames.ContainsKey(projectileType)) {
+                    p.Model = engine.level.Content.Load < Model >(modelNames[projectileType]);
                 }
                 else
                 {

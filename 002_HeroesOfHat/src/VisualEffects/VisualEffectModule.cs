@@ -12,7 +12,7 @@ namespace HeroesOfHat.VisualEffects
         static int COUNT = 25;
         VisualEffect[] effectCollection;
         GamePlayScene scene;
-        ModelMesh[] models;
+        ModelMesh[] meshes;
 
         public VisualEffectModule(GamePlayScene scene)
         {
@@ -63,11 +63,11 @@ namespace HeroesOfHat.VisualEffects
         {
             // The order matters: VisualEffectType values are used as indices, so smoke must be 0
             // and spark 1.
-            models = new ModelMesh[2];
+            meshes = new ModelMesh[2];
             Model m = scene.Content.Load<Model>("Models/Smoke");
-            models[0] = m.Meshes[0];
+            meshes[0] = m.Meshes[0];
             m = scene.Content.Load<Model>("Models/Spark");
-            models[1] = m.Meshes[0];
+            meshes[1] = m.Meshes[0];
         }
         public void Draw(ref Matrix viewMatrix, ref Matrix projectionMatrix, GameTime gameTime)
         {
@@ -94,7 +94,7 @@ namespace HeroesOfHat.VisualEffects
                     }
                     effectCollection[i].scale += (float)gameTime.ElapsedGameTime.TotalSeconds * effectCollection[i].transitionMod.Y;
                     int index = (int)effectCollection[i].type;
-                    foreach (BasicEffect e in models[index].Effects)
+                    foreach (BasicEffect e in meshes[index].Effects)
                     {
                         e.Alpha = effectCollection[i].alpha;
                         e.AmbientLightColor = new Vector3(.33f, .33f, .33f);
@@ -106,7 +106,7 @@ namespace HeroesOfHat.VisualEffects
                         e.DiffuseColor = effectCollection[i].diffuse / e.Alpha;
                         e.EnableDefaultLighting();
                     }
-                    models[index].Draw();
+                    meshes[index].Draw();
                 }
             }
 

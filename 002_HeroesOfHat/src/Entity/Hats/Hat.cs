@@ -164,17 +164,17 @@ namespace HeroesOfHat.Entity.Hats
             
             // The hat model needs a mesh named "DrawMesh", or the lookup throws.
             ModelMesh hatMesh = model.Meshes["DrawMesh"];
-            Matrix hatScaler;
+            Matrix headTransform;
 
             foreach (BasicEffect effect in hatMesh.Effects)
             {
                 effect.EnableDefaultLighting();
                 effect.AmbientLightColor = new Vector3(.33f, .33f, .33f);
-                hatScaler = Hero.AnimationController.animationController.GetBoneAbsoluteTransform("Head");
+                headTransform = Hero.AnimationController.animationController.GetBoneAbsoluteTransform("Head");
                                    
                 // Placed on the head bone, then scaled and rotated with the hero; the extra half
                 // turn on Y makes the hat face the hero's way.
-                effect.World = Matrix.CreateScale(scale) * hatScaler * 
+                effect.World = Matrix.CreateScale(scale) * headTransform * 
                                Matrix.CreateScale(HoHConstants.GameConstants.HERO_SCALE) *
                                Matrix.CreateFromQuaternion(Hero.Rotation) *
                                Matrix.CreateRotationY(MathHelper.Pi) * // rotate Hat facing same direction as hero.

@@ -19,7 +19,7 @@ namespace HeroesOfHat.Entity.Misc
     public class DragonBreath : Trigger, ITriggerTarget
     {
         private List<heroObjects> heroesInFire;
-        private Dragon drag;
+        private Dragon dragon;
         private int IDmg;
         private int DotDmg;
         private double DotPeriod;
@@ -72,7 +72,7 @@ namespace HeroesOfHat.Entity.Misc
         public DragonBreath(Model model, Vector3 position, Quaternion rotation, Vector3 scale, HeroesOfHat.Levels.WorldManager manager, int initialDamage, int dotDamage, double secondsBetweenApplications, Dragon dragon)
             : base(model, position, rotation, scale, manager)
         {
-            this.drag = dragon;
+            this.dragon = dragon;
             // The breath is its own trigger target, so its own OnTriggerEnter and OnTriggerExit
             // receive the enter and exit events.
             this.AddLink(this);
@@ -219,24 +219,24 @@ namespace HeroesOfHat.Entity.Misc
             Quaternion rotateF;             //Gets facing direction.
 
             //World matrix for the dragon head.
-            Matrix boneTransform = drag.DAC.animationController.GetBoneAbsoluteTransform("TopHeadPoint");
+            Matrix boneTransform = dragon.DAC.animationController.GetBoneAbsoluteTransform("TopHeadPoint");
             //This is used for x,y,z positioning and rotation for the overall character.
             Matrix dragonHeadTransform =
                 Matrix.CreateScale(1) *
                 boneTransform *
-                Matrix.CreateFromQuaternion(this.drag.Rotation) * 
+                Matrix.CreateFromQuaternion(this.dragon.Rotation) * 
                 Matrix.CreateRotationY(180 * (float)Math.PI / 180.0f) * 
-                Matrix.CreateTranslation(this.drag.Position);
+                Matrix.CreateTranslation(this.dragon.Position);
 
             //Get up facing vector.
             boneTransform.Decompose(out scale, out rotateF, out translation);
-            if (drag.Facing == FacingDirection.Left)
+            if (dragon.Facing == FacingDirection.Left)
             {
                 // Both facings mirror the bone rotation's X component. Right facing also adds a
                 // 180° Y turn and re-decomposes.
                 rotateF.X = rotateF.X * -1;
             }
-            else if (drag.Facing == FacingDirection.Right)
+            else if (dragon.Facing == FacingDirection.Right)
             {
                 rotateF.X = rotateF.X * -1;
                 boneTransform = Matrix.CreateFromQuaternion(rotateF) * Matrix.CreateRotationY(180 * (float)Math.PI / 180.0f);
@@ -260,19 +260,19 @@ namespace HeroesOfHat.Entity.Misc
         private void SpawnFireBall(GameTime gameTime)
         {
             //World matrix for the dragon head.
-            Matrix boneTransform = drag.DAC.animationController.GetBoneAbsoluteTransform("BottomLip");
+            Matrix boneTransform = dragon.DAC.animationController.GetBoneAbsoluteTransform("BottomLip");
             //This is used for x,y,z positioning and rotation for the overall character.
             Matrix dragonHeadTransform =
                 Matrix.CreateScale(1) *
                 boneTransform *
-                Matrix.CreateFromQuaternion(this.drag.Rotation) *
+                Matrix.CreateFromQuaternion(this.dragon.Rotation) *
                 Matrix.CreateRotationY(180 * (float)Math.PI / 180.0f) *
-                Matrix.CreateTranslation(this.drag.Position);
+                Matrix.CreateTranslation(this.dragon.Position);
 
             Vector3 realMouthLocation = Vector3.Transform(Vector3.Zero, dragonHeadTransform);
 
             Quaternion rotateF;
-            if (drag.Facing == FacingDirection.Left)
+            if (dragon.Facing == FacingDirection.Left)
             {
                 rotateF = Quaternion.CreateFromAxisAngle(Vector3.Up, -(float)(System.Math.PI / 2.0f));
             }
@@ -283,7 +283,7 @@ namespace HeroesOfHat.Entity.Misc
 
             Vector3 dir;
             // Both branches compute the same direction.
-            if (drag.Facing == FacingDirection.Right)
+            if (dragon.Facing == FacingDirection.Right)
             {
                 dir = Vector3.Normalize(new Vector3(
                     Right.X - Left.X,

@@ -19,10 +19,10 @@ namespace HeroesOfHat.Entity.Misc
         protected static readonly float KNOCK_BACK_TIME = 0.6f;
         public bool Active;
 
-        private Dragon drag;
+        private Dragon dragon;
         public DragonKnockback(Model model, Vector3 position, Quaternion rotation, Vector3 scale, WorldManager manager, Dragon dragon) : base(model, position, rotation, scale, manager)
         {
-            drag = dragon;
+            this.dragon = dragon;
             // The trigger lists itself as its own target, so its collision callbacks reach this
             // object.
             this.AddLink(this);
@@ -35,8 +35,8 @@ namespace HeroesOfHat.Entity.Misc
         public override void Update(GameTime gameTime)
         {
             // Follows the dragon every frame, 4 units above its origin and with the same rotation.
-            Position = drag.Position + new Vector3(0, 4f, 0);
-            Rotation = drag.Rotation;
+            Position = dragon.Position + new Vector3(0, 4f, 0);
+            Rotation = dragon.Rotation;
             base.Update(gameTime);
         }
 

@@ -38,7 +38,7 @@ namespace HeroesOfHat.Entity.Misc
 
         CustomModelAnimation.RigidAnimationPlayer rigidPlayer;
         CustomModelAnimation.ModelAnimationClip rigidClip;
-        bool isPlaying;
+        bool hasOpened;
 
 
 
@@ -107,12 +107,12 @@ namespace HeroesOfHat.Entity.Misc
                  
                     // Switches from Fixed to Free so the door stops blocking once opened.
                     physicsGroup = PhysicsGroup.Free;
-                    // isPlaying is never reset, so the sound and opening clip play only once even
+                    // hasOpened is never reset, so the sound and opening clip play only once even
                     // if the key keeps touching.
-                    if (!isPlaying)
+                    if (!hasOpened)
                     {
                         AudioManager.PlaySound(AudioManager.DOOR);
-                        this.isPlaying = true;
+                        this.hasOpened = true;
                         // Plays frames 0..200 without looping, so the door stays at its final open
                         // pose.
                         this.rigidPlayer.StartClip(this.rigidClip,0,200, false, 1.0f, TimeSpan.Zero);    

@@ -14,7 +14,7 @@ namespace HeroesOfHat.Entity.Platforms
         private Vector3 endPosition;
 
         public Vector3 PlatformVelocity { get; set; }
-        public float MaxDistance { get; set; }
+        public float MaxDistanceSquared { get; set; }
 
         public PlatformBackForth(Model model, Vector3 pos, Quaternion rot, Vector3 scl, WorldManager engine, Vector3 velocity, Vector3 endPosition)
             : base(model, pos, rot, scl, engine)
@@ -25,7 +25,7 @@ namespace HeroesOfHat.Entity.Platforms
             this.endPosition = endPosition;
             // Stored as a squared distance so Update can compare without a square root. Example:
             // start (0,0,0), end (10,0,0) gives 100.
-            MaxDistance = (Position - endPosition).LengthSquared();
+            MaxDistanceSquared = (Position - endPosition).LengthSquared();
             this.velocity = velocity;
         }
 
@@ -33,7 +33,7 @@ namespace HeroesOfHat.Entity.Platforms
         {
             // The reversal happens only after the platform has overshot, so it can pass an
             // endpoint by up to one frame of movement.
-            if ((startPosition - Position).LengthSquared() > MaxDistance)
+            if ((startPosition - Position).LengthSquared() > MaxDistanceSquared)
             {
                 // Swapping the endpoints makes the next leg be measured from the point just
                 // reached.

@@ -34,18 +34,17 @@ namespace HeroesOfHat.Entity.Platforms
             // dist(c + a*d1, pos) + dist(c + a*d2, pos) = 2 * a
             // already know: pos = c + a*(sin(wt + phi), cos(wt + phi))
             // a is known
-            float eccentricity;
+            float semiMajorAxis;
             Vector3 f1relative = f1 - pos;
             Vector3 f2relative = f2 - pos;
             // Half the summed distances to the foci, i.e. the semi-major axis length.
-            eccentricity = (f1relative.Length() + f2relative.Length()) / 2.0f;
+            semiMajorAxis = (f1relative.Length() + f2relative.Length()) / 2.0f;
 
             Vector3 relpos = pos - c;
             relpos.Normalize();
 
             a = f1 - c;
-            // Despite the name, this is the distance from centre to focus, not its square.
-            float lengthSquared = a.Length();
+            float focalDistance = a.Length();
             a.Normalize();
 
             phi = (float)Math.Acos(Vector3.Dot(a, relpos));
@@ -53,9 +52,9 @@ namespace HeroesOfHat.Entity.Platforms
             // Perpendicular to a in the plane of a and pos, for the minor axis.
             b = Vector3.Cross(a, Vector3.Cross(a, relpos));
             if (b.LengthSquared() > 0) b.Normalize();
-            a *= eccentricity;
+            a *= semiMajorAxis;
             // Minor axis = sqrt(major² − focal²), e.g. 5 and 3 give 4.
-            b *= (float)Math.Sqrt((eccentricity * eccentricity) - (lengthSquared * lengthSquared));
+            b *= (float)Math.Sqrt((semiMajorAxis * semiMajorAxis) - (focalDistance * focalDistance));
         }
 
         public override void Update(GameTime gameTime)

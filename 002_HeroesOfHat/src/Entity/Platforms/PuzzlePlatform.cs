@@ -86,8 +86,8 @@ namespace HeroesOfHat.Entity.Platforms
             }
             else
             {
-                PuzzlePlatformSwitch onPos = trigger as PuzzlePlatformSwitch; // Absolute end position switch
-                PPVectorSwitch others = trigger as PPVectorSwitch; // Incremental switch
+                PuzzlePlatformSwitch absoluteSwitch = trigger as PuzzlePlatformSwitch; // Absolute end position switch
+                PPVectorSwitch vectorSwitch = trigger as PPVectorSwitch; // Incremental switch
                 // If we already have a velocity, we should either pop the switch, or do nothing
                 if (this.velocity != Vector3.Zero) { return; }
 
@@ -101,20 +101,20 @@ namespace HeroesOfHat.Entity.Platforms
                     // If this switch is on top of the stack, pop it
                     if (this.switchStack.Peek() == trigger)
                     {
-                        if (onPos != null)
+                        if (absoluteSwitch != null)
                         {
-                            this.endPos = onPos.start;
+                            this.endPos = absoluteSwitch.start;
                             // The direction is taken from the switch's own end-to-start, not from
                             // the current position. This holds only if the platform is sitting at
-                            // onPos.end; if start equals end, Normalize yields NaN.
-                            this.velocity = Vector3.Normalize(onPos.start - onPos.end) * this.speed;
+                            // absoluteSwitch.end; if start equals end, Normalize yields NaN.
+                            this.velocity = Vector3.Normalize(absoluteSwitch.start - absoluteSwitch.end) * this.speed;
                             this.switchStack.Pop();
                         }
-                        else if (others != null)
+                        else if (vectorSwitch != null)
                         {
                             // Subtracting the same offset that was added returns the platform to
                             // where that switch found it.
-                            this.endPos -= others.MovementVector;
+                            this.endPos -= vectorSwitch.MovementVector;
                             // If MovementVector is zero, endPos equals oldPos and Normalize of
                             // zero gives NaN velocity.
                             this.velocity = Vector3.Normalize(this.endPos - this.oldPos) * this.speed;
@@ -126,16 +126,16 @@ namespace HeroesOfHat.Entity.Platforms
                     // there
                     else
                     {
-                        if (onPos != null)
+                        if (absoluteSwitch != null)
                         {
-                            this.endPos = onPos.end;
-                            Vector3 toEnd = onPos.end - this.oldPos;
+                            this.endPos = absoluteSwitch.end;
+                            Vector3 toEnd = absoluteSwitch.end - this.oldPos;
                             this.velocity = toEnd == Vector3.Zero ? Vector3.Zero : Vector3.Normalize(toEnd) * this.speed;
                             this.switchStack.Push(trigger);
                         }
-                        else if (others != null)
+                        else if (vectorSwitch != null)
                         {
-                            this.endPos += others.MovementVector;
+                            this.endPos += vectorSwitch.MovementVector;
                             this.velocity = Vector3.Normalize(this.endPos - this.oldPos) * this.speed;
                             this.switchStack.Push(trigger);
                         }
@@ -145,18 +145,18 @@ namespace HeroesOfHat.Entity.Platforms
                 // otherwise, if the stack is empty, push a new switch onto the stack and head to the end position
                 else
                 {
-                    if (onPos != null)
+                    if (absoluteSwitch != null)
                     {
-                        this.endPos = onPos.end;
-                        Vector3 toEnd = onPos.end - this.oldPos;
+                        this.endPos = absoluteSwitch.end;
+                        Vector3 toEnd = absoluteSwitch.end - this.oldPos;
                         this.velocity = toEnd == Vector3.Zero ? Vector3.Zero : Vector3.Normalize(toEnd) * this.speed;
                         this.switchStack.Push(trigger);
                     }
-                    else if (others != null)
+                    else if (vectorSwitch != null)
                     {
                         // On an empty stack a vector switch is not pushed, so hitting it again
                         // moves by another offset instead of undoing it.
-                        this.endPos += others.MovementVector;
+                        this.endPos += vectorSwitch.MovementVector;
                         this.velocity = Vector3.Normalize(this.endPos - this.oldPos) * this.speed;
                     }
                 }

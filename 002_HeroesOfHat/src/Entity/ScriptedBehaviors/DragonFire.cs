@@ -124,7 +124,7 @@ namespace HeroesOfHat.Entity.ScriptedBehaviors
 
             LogicalStatusEffect lse = LogicalStatusEffect.Burn(StatusEffectRank.Harmful_Villanous, FIREBALL_DAMAGE, FIREBALL_DOT_TIME);
 
-            fireball.SetValues(MAX_RANDOM_FIRE, targetVector * FIREBALL_SPEED, new LogicalStatusEffect[] { lse });
+            fireball.SetValues(FIREBALL_DAMAGE, targetVector * FIREBALL_SPEED, new LogicalStatusEffect[] { lse });
 
             // Lifetime is set so the fireball expires on reaching the target point: a 30-unit drop
             // at speed 6 lasts 5 s.

@@ -26,7 +26,7 @@ namespace HeroesOfHat.Entity.Triggers
 
         private GamePlayScene lvl;
 
-        private Dragon drag;
+        private Dragon dragon;
 
         public ChandelierBreak(Model m, Vector3 pos, Quaternion rot, Vector3 scl, WorldManager manager)
             : base(m, pos, rot, scl, manager)
@@ -55,17 +55,17 @@ namespace HeroesOfHat.Entity.Triggers
         public void OnTriggerEnter(Trigger trigger, WorldEntity cause, GameTime time)
         {
             // The level is assumed to be a BossLevel; in any other level this cast throws.
-            this.drag = ((BossLevel)this.WorldManager.level).Drag;
-            if (this.drag.PhaseChandelier.platform != null)
+            this.dragon = ((BossLevel)this.WorldManager.level).Dragon;
+            if (this.dragon.PhaseChandelier.platform != null)
             {
                 // The chain can be broken only during the FirstAir and SecondGround phases, once
                 // the fight has started.
-                if (this.drag.CurrentPhase == FightPhaseState.FirstAir || this.drag.CurrentPhase == FightPhaseState.SecondGround)
+                if (this.dragon.CurrentPhase == FightPhaseState.FirstAir || this.dragon.CurrentPhase == FightPhaseState.SecondGround)
                 {
                     // Two positions whose X product is positive lie on the same side of X = 0. The
                     // trigger has to be on the chandelier's side, and the attacker on the
                     // trigger's side; for example -3 * 5 < 0 rejects a hit across the centre.
-                    if (this.chainUnbroken && this.drag.PhaseChandelier.platform.Position.X * trigger.Position.X > 0 && this.drag.StartFight)
+                    if (this.chainUnbroken && this.dragon.PhaseChandelier.platform.Position.X * trigger.Position.X > 0 && this.dragon.StartFight)
                     {
                         // A hero counts only while a Push effect is active on them; GetRank
                         // returns -1 when no effect of that type is present.
@@ -126,8 +126,8 @@ namespace HeroesOfHat.Entity.Triggers
             if (this.breakChandelier == true)
             {
                 this.WorldManager.RemoveEntity(this);
-                this.WorldManager.RemoveEntity(this.drag.PhaseChandelier.link);
-                this.drag.PhaseChandelier.platform.physicsGroup = PhysicsGroup.Free;
+                this.WorldManager.RemoveEntity(this.dragon.PhaseChandelier.link);
+                this.dragon.PhaseChandelier.platform.physicsGroup = PhysicsGroup.Free;
             }
         }
     }

@@ -79,10 +79,10 @@ namespace HeroesOfHat.Entity.Triggers
         {
             // Four player slots: playerIntIndex must be in the range 0 to 3, or the arrays below
             // throw.
-            heroes = new bool[4];
+            tutorialRunning = new bool[4];
             for (int i = 0; i < 4; ++i)
             {
-                heroes[i] = false;
+                tutorialRunning[i] = false;
             }
             // Goes through the setter so tutorial and totalSteps start in the None state.
             TutorialType = TriggerTutorialType.None;
@@ -91,7 +91,7 @@ namespace HeroesOfHat.Entity.Triggers
         delegate void TutorialBehavior(Hero hero);
         TutorialBehavior tutorial;
 
-        bool[] heroes;
+        bool[] tutorialRunning;
         int totalSteps;
         int[] stepsComplete = new int[4];
         /// <summary>
@@ -106,12 +106,12 @@ namespace HeroesOfHat.Entity.Triggers
             {
                 int playerIndex = hero.owningPlayer.playerIntIndex;
 
-                if (heroes[playerIndex])
+                if (tutorialRunning[playerIndex])
                 {
                     // A dead hero's tutorial stops. It restarts only when that hero enters again.
                     if (hero.IsDead)
                     {
-                        heroes[playerIndex] = false;
+                        tutorialRunning[playerIndex] = false;
                     }
                     else if (hero.State == CharacterExclusiveState.Dead && hero.InfoBillboard.IsActive)
                     {
@@ -124,7 +124,7 @@ namespace HeroesOfHat.Entity.Triggers
                         // slot. Hints then stop until the hero re-enters.
                         if (stepsComplete[playerIndex] == totalSteps)
                         {
-                            heroes[playerIndex] = false;
+                            tutorialRunning[playerIndex] = false;
                             stepsComplete[playerIndex] = 0;
                         }
                     }
@@ -148,7 +148,7 @@ namespace HeroesOfHat.Entity.Triggers
         protected override void OnHeroEnter(Hero hero)
         {
             int playerId = hero.owningPlayer.playerIntIndex;
-            heroes[playerId] = true;
+            tutorialRunning[playerId] = true;
             // Re-entering always restarts the tutorial from step 0.
             stepsComplete[playerId] = 0;
 
@@ -158,9 +158,9 @@ namespace HeroesOfHat.Entity.Triggers
         protected override void OnHeroExit(Hero hero)
         {
             int playerId = hero.owningPlayer.playerIntIndex;
-            if (heroes[playerId])
+            if (tutorialRunning[playerId])
             {
-                heroes[playerId] = false;
+                tutorialRunning[playerId] = false;
             }
             stepsComplete[playerId] = 0;
 

@@ -16,7 +16,7 @@ namespace HeroesOfHat.Scenes.Levels
     sealed class BossLevel : GamePlayScene
     {
         private Dragon dragon;
-        public Dragon Drag
+        public Dragon Dragon
         {
             get { return dragon; }
         }

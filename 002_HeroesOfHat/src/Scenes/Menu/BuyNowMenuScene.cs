@@ -44,7 +44,7 @@ namespace HeroesOfHat.Scenes.Menu
             Rectangle title = new Rectangle(sceneManager.TitleSafeArea.X, sceneManager.TitleSafeArea.Y, (int)width, (int)height);
             // Sized as fractions of the title-safe area but not offset by its origin, unlike the
             // title rectangle.
-            Rectangle energyBar = new Rectangle((int)(width * 0.2f), (int)(height * 0.30f), (int)(width * 0.35f), (int)(height * 0.58f));
+            Rectangle coverArtArea = new Rectangle((int)(width * 0.2f), (int)(height * 0.30f), (int)(width * 0.35f), (int)(height * 0.58f));
 
             //Store blend state and depth state
             BlendState originalBlendState = spriteBatch.GraphicsDevice.BlendState;
@@ -57,7 +57,7 @@ namespace HeroesOfHat.Scenes.Menu
 
             spriteBatch.Begin();
             spriteBatch.Draw(sceneManager.textureList[0], title, Color.White);
-            spriteBatch.Draw(sceneManager.textureList[18], energyBar, Color.White);
+            spriteBatch.Draw(sceneManager.textureList[18], coverArtArea, Color.White);
 
             // Draw each of the menu entries
             foreach (MenuEntry menuEntry in entryCollection)

@@ -136,9 +136,9 @@ namespace HeroesOfHat.Scenes.Menu
             GameConstants.H4X0RZ = selected.Text == "Cheat!";
 
             //Load the world scene!
-            ConstructorInfo type = typeof(L).GetConstructor(new Type[] { typeof(SceneManager), typeof(Player) });
-            var prevScene = (GamePlayScene)type.Invoke(new object[] { sceneManager, controllingPlayer });
-            LoadingScene.Load(sceneManager, true, false, levelArt, prevScene);
+            ConstructorInfo constructor = typeof(L).GetConstructor(new Type[] { typeof(SceneManager), typeof(Player) });
+            var levelScene = (GamePlayScene)constructor.Invoke(new object[] { sceneManager, controllingPlayer });
+            LoadingScene.Load(sceneManager, true, false, levelArt, levelScene);
             AudioManager.PlaySound(AudioManager.MENU_SELECT);
 
             ExitScene();

@@ -141,10 +141,10 @@ namespace HeroesOfHat.Entity.Characters.Enemies
             Vector3 direction = (this.Facing == FacingDirection.Left ? new Vector3(-1f, 0f, 0f) : new Vector3(1f, 0f, 0f));
             // Facing left is a half-turn about Y; facing right is the identity rotation.
             Quaternion rotation = (this.Facing == FacingDirection.Left ? new Quaternion(0f, 1f, 0f, 0f) : new Quaternion(0f, 0f, 0f, 1f));
-            Vector3 attackPosition = new Vector3(HatConstants.AREA_OF_EFFECT_X, HatConstants.AREA_OF_EFFECT_Y, HatConstants.AREA_OF_EFFECT_Z);
+            Vector3 attackScale = new Vector3(HatConstants.AREA_OF_EFFECT_X, HatConstants.AREA_OF_EFFECT_Y, HatConstants.AREA_OF_EFFECT_Z);
             // The melee hit box lives for 0.2 s.
             MeleeAttack attack = (MeleeAttack)WorldManager.MeleeAttackPool.Acquire(Position, rotation,
-                attackPosition, this, direction, 0.2f, gameTime);
+                attackScale, this, direction, 0.2f, gameTime);
 
             //Only the attacking states apply damage and knock back.
             if (state == EnemyState.Attacking || state == EnemyState.Attacking_alt)

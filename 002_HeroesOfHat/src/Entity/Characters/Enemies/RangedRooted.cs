@@ -100,14 +100,14 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                 ? new Quaternion(0, 1, 0, 0)
                 : new Quaternion(0, 0, 0, 1);
             
-            Arrow spike = (Arrow)WorldManager.ArrowPool.Acquire(this.Position, facingQuaternion, Vector3.One * GameConstants.HERO_SCALE * 5f, this, aim, Arrow.ARROW_LIFETIME, gameTime);
+            Arrow arrow = (Arrow)WorldManager.ArrowPool.Acquire(this.Position, facingQuaternion, Vector3.One * GameConstants.HERO_SCALE * 5f, this, aim, Arrow.ARROW_LIFETIME, gameTime);
 
             // values
             float damage = 10f;
             Vector3 velocity = 16f * aim;
             LogicalStatusEffect[] effects = new LogicalStatusEffect[0];
-            spike.SetValues(damage, velocity, effects);
-            WorldManager.AddEntity(spike);
+            arrow.SetValues(damage, velocity, effects);
+            WorldManager.AddEntity(arrow);
 
         }
 

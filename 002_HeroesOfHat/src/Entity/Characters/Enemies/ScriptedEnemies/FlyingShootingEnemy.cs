@@ -118,8 +118,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
                 Quaternion newRotation = GetProjectileRotation(new Vector3(1, 0, 0), shootingVector);
                 Stinger stinger = (Stinger)WorldManager.StingerPool.Acquire(Position, newRotation, Scale * 2f, this, shootingVector, Stinger.STINGER_LIFETIME, gameTime);
                 // Stingers fly at twice the enemy's patrol speed.
-                Vector3 hypotheticVelocity = shootingVector * (speed * 2f);
-                stinger.SetValues(PROJECTILE_DAMAGE, hypotheticVelocity, new LogicalStatusEffect[0]);
+                Vector3 stingerVelocity = shootingVector * (speed * 2f);
+                stinger.SetValues(PROJECTILE_DAMAGE, stingerVelocity, new LogicalStatusEffect[0]);
                 WorldManager.AddEntity(stinger);
                 bbac.crossFadeToClip(BumbleBearAnimationState.Idle);
             }

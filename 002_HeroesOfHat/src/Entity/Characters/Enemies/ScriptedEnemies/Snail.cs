@@ -266,11 +266,11 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
             WorldManager.AddEntity(spikeLeft);
 
             // A spike in right
-            Vector3 down = Position;
-            down.X += Width * 0.5f; down.Y -= Height * 0.5f;
-            Spike spikeDown = (Spike)WorldManager.SpikePool.Acquire(down, Quaternion.Identity, spikeScale, this, Vector3.Right, Spike.SPIKE_LIFETIME, gameTime);
-            spikeDown.SetValues(PROJECTILE_DAMAGE, Vector3.Right * PROJECTILE_SPEED, new LogicalStatusEffect[] { });
-            WorldManager.AddEntity(spikeDown);
+            Vector3 right = Position;
+            right.X += Width * 0.5f; right.Y -= Height * 0.5f;
+            Spike spikeRight = (Spike)WorldManager.SpikePool.Acquire(right, Quaternion.Identity, spikeScale, this, Vector3.Right, Spike.SPIKE_LIFETIME, gameTime);
+            spikeRight.SetValues(PROJECTILE_DAMAGE, Vector3.Right * PROJECTILE_SPEED, new LogicalStatusEffect[] { });
+            WorldManager.AddEntity(spikeRight);
         }
 
         public override void Draw(ref Matrix viewMatrix, ref Matrix projectionMatrix, GameTime gameTime)
