@@ -418,7 +418,7 @@ namespace HeroesOfHat.Levels
 
                                     if (root.Element("StartDelay") != null)
                                     {
-                                        ballista.StartDelay = Convert.ToSingle(root.Element("StartDelay").Value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                                        ballista.StartDelay = Convert.ToSingle(root.Element("StartDelay").Value, System.Globalization.CultureInfo.InvariantCulture);
                                     }
 
                                     if (root.Element("ArrowsPerCluster") != null)

@@ -193,7 +193,7 @@ namespace  HeroesOfHat.Scenes
                 {
                     // The pulse timer runs only while highlighted and goes back to zero otherwise,
                     // so each new highlight starts at the same phase.
-                    counter = counter + (double)gameTime.ElapsedGameTime.TotalSeconds;
+                    counter = counter + gameTime.ElapsedGameTime.TotalSeconds;
                 }
                 else
                     counter = 0;

@@ -121,7 +121,7 @@ namespace HeroesOfHat.Entity.Misc
                 {
                     // Integer milliseconds are used, so fractions of a millisecond in each frame
                     // are dropped.
-                    heroesInFire[i].timeSinceLastTick += (double)(gameTime.ElapsedGameTime.Milliseconds / 1000d);
+                    heroesInFire[i].timeSinceLastTick += gameTime.ElapsedGameTime.Milliseconds / 1000d;
                     // When the accumulated time reaches DotPeriod the hero is hit once and the
                     // timer restarts from zero, discarding any overshoot.
                     if (DotPeriod - heroesInFire[i].timeSinceLastTick <= 0d)

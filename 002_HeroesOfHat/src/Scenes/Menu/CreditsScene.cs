@@ -88,7 +88,7 @@ namespace HeroesOfHat.Scenes.Menu
             // Without a controlling player, all four pad slots are polled, so any player can work
             // the menu.
             if (controllingPlayer != null)
-                pollMenuControls((Int32)controllingPlayer.playerIntIndex);
+                pollMenuControls(controllingPlayer.playerIntIndex);
             else
                 for(int i = 0; i < 4; i++)
                     pollMenuControls(i);
@@ -158,7 +158,7 @@ namespace HeroesOfHat.Scenes.Menu
                         // The button icon is picked by offset from MenuSelectGreenStart by player
                         // index, so each player's icons must sit in order after it. This needs a
                         // controlling player.
-                        Int32 buttonIndex = (Int32)CommonRegion.P1_Icon + (Int32)controllingPlayer.playerIntIndex;
+                        Int32 buttonIndex = (Int32)CommonRegion.P1_Icon + controllingPlayer.playerIntIndex;
                         TextureRegion buttonRegion = sceneManager.CommonAtlas.GetRegion((CommonRegion)buttonIndex);
                         buttonRegion.Draw(spriteBatch, new Vector2(current.Position.X - 80, current.Position.Y - buttonRegion.Width * .25f), .4f);
                     }

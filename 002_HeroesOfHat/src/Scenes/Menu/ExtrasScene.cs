@@ -125,8 +125,8 @@ namespace HeroesOfHat.Scenes.Menu
  
             //cache      
                 Rectangle rectangle = new Rectangle(
-                                                    (int)sceneManager.TitleSafeArea.X,
-                                                    (int)this.sceneManager.TitleSafeArea.Y,
+                                                    sceneManager.TitleSafeArea.X,
+                                                    this.sceneManager.TitleSafeArea.Y,
                                                     (int)width, (int)height);
 
             // The picture fills 35% by 60% of the area at 20%/20%, left of the notes at 68% width.

@@ -115,7 +115,7 @@ namespace HeroesOfHat.Scenes.Menu
             // menu.
             if (this.controllingPlayer != null && !this.isDisconnected)
             {
-                this.pollMenuControls((int)this.controllingPlayer.playerIntIndex);
+                this.pollMenuControls(this.controllingPlayer.playerIntIndex);
             }
             else
             {

@@ -686,7 +686,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                 if (!IsGrounded)
                 {
                     Vector3 airResistance = -HoHConstants.GameConstants.DRAG * velocity;
-                    airResistance.Y -= (float)HoHConstants.GameConstants.GRAVITY;
+                    airResistance.Y -= HoHConstants.GameConstants.GRAVITY;
                     this.velocity += airResistance * (float)gameTime.ElapsedGameTime.TotalSeconds;
                 }
 
