@@ -226,8 +226,7 @@ namespace HeroesOfHat.StatusEffects
         /// </returns>
         public bool HasImmunity(StatusEffectType statustype)
         {
-            int statusInt = (int)statustype;
-            return immunityCollection[statusInt] != -1;
+            return immunityCollection[(int)statustype] != -1;
         }
     }
 }

@@ -324,10 +324,8 @@ namespace HeroesOfHat.Entity.Characters
             }
             if (owningPlayer.Input.IsReleased(Buttons.LeftShoulder)) // recall all pets
             {
-                TimeSpan tempTs = gameTime.TotalGameTime;
-
                 // 0.25 s cooldown on recall, measured in total game time.
-                if (tempTs.TotalSeconds - lastRecallTime >= 0.25f)
+                if (gameTime.TotalGameTime.TotalSeconds - lastRecallTime >= 0.25f)
                 {
                     AudioManager.PlayAppearSound();
                     WorldManager.level.visualEffectModule.AddEffect(VisualEffectType.SmokeEffect, new Vector3(this.Position.X, this.Position.Y + 2, this.Position.Z + 0.8f));

@@ -152,8 +152,7 @@ namespace HeroesOfHat.Entity.ScriptedBehaviors
         private static float GetNextFireballTime()
         {
             // Uniform in [5, 20) seconds.
-            float timeToSet = (float)((random.NextDouble() * (MAX_RANDOM_FIRE - MIN_RANDOM_FIRE)) + MIN_RANDOM_FIRE);
-            return timeToSet;
+            return (float)((random.NextDouble() * (MAX_RANDOM_FIRE - MIN_RANDOM_FIRE)) + MIN_RANDOM_FIRE);
         }
     }
 }

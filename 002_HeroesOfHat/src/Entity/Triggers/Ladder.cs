@@ -73,8 +73,7 @@ namespace HeroesOfHat.Entity.Triggers
                     }
                     else
                     {
-                        bool result = player.InfoBillboard.SetBillboard(UI.HeroAtlasRegion.Tap_A);
-                        if (result)
+                        if (player.InfoBillboard.SetBillboard(UI.HeroAtlasRegion.Tap_A))
                         {
                             player.InfoBillboard.IsActive = true;
                         }
@@ -214,8 +213,7 @@ namespace HeroesOfHat.Entity.Triggers
                         }
                         else
                         {
-                            bool result = hero.InfoBillboard.SetBillboard(UI.HeroAtlasRegion.Tap_A);
-                            if (result)
+                            if (hero.InfoBillboard.SetBillboard(UI.HeroAtlasRegion.Tap_A))
                             {
                                 hero.InfoBillboard.IsActive = true;
                             }

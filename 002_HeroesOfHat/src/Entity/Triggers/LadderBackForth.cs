@@ -106,8 +106,7 @@ namespace HeroesOfHat.Entity.Triggers
                     else
                     {
 
-                        bool flag = target.InfoBillboard.SetBillboard(HeroAtlasRegion.Tap_A);
-                        if (flag)
+                        if (target.InfoBillboard.SetBillboard(HeroAtlasRegion.Tap_A))
                         {
                             target.InfoBillboard.IsActive = true;
                         }
@@ -251,8 +250,7 @@ namespace HeroesOfHat.Entity.Triggers
                         else
                         {
 
-                            bool flag = hero.InfoBillboard.SetBillboard(HeroAtlasRegion.Tap_A);
-                            if (flag)
+                            if (hero.InfoBillboard.SetBillboard(HeroAtlasRegion.Tap_A))
                             {
                                 hero.InfoBillboard.IsActive = true;
                             }

@@ -164,10 +164,9 @@ namespace HeroesOfHat.Scenes.Menu
             
                 
 
-            Vector3 LEVEL_SELECT_CAMERA_POS = HoHConstants.CameraConstants.LEVEL_SELECT_CAMERA_POS;
             // Input is ignored until the camera has reached the level-select spot and the book
             // animation has finished.
-            if (this.sceneManager.MenuBackgroundScene != null && this.sceneManager.MenuBackgroundScene.getCameraPosition() == LEVEL_SELECT_CAMERA_POS && this.sceneManager.MenuBackgroundScene.isBookFinished()) {
+            if (this.sceneManager.MenuBackgroundScene != null && this.sceneManager.MenuBackgroundScene.getCameraPosition() == HoHConstants.CameraConstants.LEVEL_SELECT_CAMERA_POS && this.sceneManager.MenuBackgroundScene.isBookFinished()) {
                 if (controllingPlayer != null) {
                     this.pollMenuControls(controllingPlayer.playerIntIndex);
 

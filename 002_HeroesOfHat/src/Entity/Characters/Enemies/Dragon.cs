@@ -597,9 +597,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
         {
             // Picks from attacks 0 to 4 every frame. Attack ignores the pick unless the dragon is
             // idle and off cooldown.
-            int which = rand.Next(5);
-            
-            this.Attack(which);
+            this.Attack(rand.Next(5));
 
             if (dac.animationController.HasFinished)
             {
@@ -899,9 +897,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies
             }
             else
             {
-                int which = rand.Next(5);
-
-                this.Attack(which);
+                this.Attack(rand.Next(5));
             } 
 
             if (dac.animationController.HasFinished)

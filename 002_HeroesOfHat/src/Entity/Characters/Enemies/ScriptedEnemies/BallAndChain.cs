@@ -76,8 +76,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
             // immunity for KNOCK_BACK_TIME (0.3 s).
             if (hero != null && hero.StatusEffects.GetRank(StatusEffectType.Push) < 1)
             {
-                float speed = KNOCK_BACK_SPEED;
-                LogicalStatusEffect knockBack = LogicalStatusEffect.KnockBack(StatusEffectRank.Harmful_Strong, speed, KNOCK_BACK_TIME);
+                LogicalStatusEffect knockBack = LogicalStatusEffect.KnockBack(StatusEffectRank.Harmful_Strong, KNOCK_BACK_SPEED, KNOCK_BACK_TIME);
                 hero.StatusEffects.AddEffect(ref knockBack);
                 hero.ApplyDamage(DAMAGE);
             }

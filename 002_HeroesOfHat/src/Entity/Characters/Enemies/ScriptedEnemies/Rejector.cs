@@ -40,9 +40,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
                 // damage once per knock-back rather than every frame.
                 if (heroCheck != null && heroCheck.StatusEffects.GetRank(StatusEffectType.Push) < 1)
                 {
-                    float speed = KNOCK_BACK_SPEED;
                     // Launches at speed 20 for 0.3 seconds, then applies 50 damage.
-                    LogicalStatusEffect knockDown = LogicalStatusEffect.PushUp(StatusEffectRank.Harmful_Weak, speed, KNOCK_BACK_TIME);
+                    LogicalStatusEffect knockDown = LogicalStatusEffect.PushUp(StatusEffectRank.Harmful_Weak, KNOCK_BACK_SPEED, KNOCK_BACK_TIME);
                     heroCheck.StatusEffects.AddEffect(ref knockDown);
                     heroCheck.ApplyDamage(DAMAGE);
                 }

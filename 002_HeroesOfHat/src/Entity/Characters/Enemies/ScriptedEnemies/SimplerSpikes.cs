@@ -114,8 +114,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
                     // damaged, so a hero already being pushed is not hit again every frame.
                     if (h.StatusEffects.GetRank(StatusEffectType.Push) < 1)
                     {
-                        float knockbackDirection = KNOCK_BACK_SPEED;
-                        LogicalStatusEffect push = LogicalStatusEffect.PushUp(StatusEffectRank.Harmful_Weak, knockbackDirection, KNOCK_BACK_TIME);
+                        LogicalStatusEffect push = LogicalStatusEffect.PushUp(StatusEffectRank.Harmful_Weak, KNOCK_BACK_SPEED, KNOCK_BACK_TIME);
                         h.StatusEffects.AddEffect(ref push);
                         h.ApplyDamage(DAMAGE);
                     }
