@@ -37,7 +37,7 @@ namespace HeroesOfHat.Camera
             aspectRatio = graphics.Viewport.AspectRatio;
 
             projectionMatrix = Matrix.CreatePerspectiveFieldOfView(
-                                            MathHelper.PiOver4,
+                                            FOV,
                                             graphics.Viewport.AspectRatio,
                                             nearClip,
                                             farClip);

@@ -10,6 +10,7 @@ using HeroesOfHat.Audio;
 using HeroesOfHat.StateManagement;
 using HeroesOfHat.Users;
 using HeroesOfHat.Users.Input;
+using HeroesOfHat.Utility;
 using HeroesOfHat.Scenes.Menu;
 
 namespace HeroesOfHat.Scenes
@@ -82,7 +83,7 @@ namespace HeroesOfHat.Scenes
 
             else
             {
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < HoHConstants.GameConstants.MAX_USERS; ++i)
                 {
                     pollMenuControls(i);
                 }

@@ -44,9 +44,7 @@ namespace HeroesOfHat.Entity.Projectiles
             base.Init(newOwner);
             physicsGroup = PhysicsGroup.Platform;
             this.platformPhysicsGroupTime = PLATFORM_LIFETIME;
-            // Matches PLATFORM_LIFETIME, so the arrow's lifetime and platform time both last 5
-            // seconds.
-            lifeTime = 5.0f;
+            lifeTime = PLATFORM_LIFETIME;
             defaultDiffuse = Vector3.One;
         }
 

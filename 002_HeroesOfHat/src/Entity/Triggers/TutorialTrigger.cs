@@ -8,6 +8,7 @@ using HeroesOfHat.Entity.Hats;
 using HeroesOfHat.StatusEffects;
 using HeroesOfHat.Levels;
 using HeroesOfHat.UI;
+using HeroesOfHat.Utility;
 using HeroesOfHat.VisualEffects;
 
 namespace HeroesOfHat.Entity.Triggers
@@ -79,8 +80,8 @@ namespace HeroesOfHat.Entity.Triggers
         {
             // Four player slots: playerIntIndex must be in the range 0 to 3, or the arrays below
             // throw.
-            tutorialRunning = new bool[4];
-            for (int i = 0; i < 4; ++i)
+            tutorialRunning = new bool[HoHConstants.GameConstants.MAX_USERS];
+            for (int i = 0; i < HoHConstants.GameConstants.MAX_USERS; ++i)
             {
                 tutorialRunning[i] = false;
             }
@@ -93,7 +94,7 @@ namespace HeroesOfHat.Entity.Triggers
 
         bool[] tutorialRunning;
         int totalSteps;
-        int[] stepsComplete = new int[4];
+        int[] stepsComplete = new int[HoHConstants.GameConstants.MAX_USERS];
         /// <summary>
         /// The single enemy whose death completes the kill tutorials. It is the first enemy that
         /// enters while none is tracked.

@@ -90,7 +90,7 @@ namespace HeroesOfHat.Scenes.Menu
             if (controllingPlayer != null)
                 pollMenuControls(controllingPlayer.playerIntIndex);
             else
-                for(int i = 0; i < 4; i++)
+                for(int i = 0; i < HoHConstants.GameConstants.MAX_USERS; i++)
                     pollMenuControls(i);
         }
 

@@ -184,7 +184,7 @@ namespace HeroesOfHat.Scenes.Menu
             int index = LevelSelectScene.levelIndex(typeof(L));
             // Adds the player index to the region index, e.g. player 0 uses region 16. This relies
             // on the CommonRegion enum order.
-            int playerIcon = 16 + controllingPlayer.playerIntIndex;
+            int playerIcon = (int)CommonRegion.P1_Icon + controllingPlayer.playerIntIndex;
             TextureRegion playerIndicator = sceneManager.CommonAtlas.GetRegion((CommonRegion)playerIcon);
             // Falls through to cheat when neither entry is highlighted; if cheat is null the
             // position lookup below throws.

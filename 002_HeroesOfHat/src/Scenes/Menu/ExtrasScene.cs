@@ -167,7 +167,7 @@ namespace HeroesOfHat.Scenes.Menu
                     // Picks the indicator region for the controlling player; it assumes
                     // CommonRegion values from 16 onward follow player index order, e.g. player 2
                     // gives region 18.
-                    int num = 16 + controllingPlayer.playerIntIndex;
+                    int num = (int)CommonRegion.P1_Icon + controllingPlayer.playerIntIndex;
                     TextureRegion indicator = sceneManager.CommonAtlas.GetRegion((CommonRegion)num);
                     // Drawn 80 units left of the entry and raised by a quarter of its width, at
                     // half scale.

@@ -150,7 +150,7 @@ namespace HeroesOfHat.Scenes.Menu
         {
             // The first of the four pads pressing A or Start skips the intro. The return stops a
             // second load being started in the same frame.
-            for (int playerNum = 0; playerNum < 4; playerNum++)
+            for (int playerNum = 0; playerNum < GameConstants.MAX_USERS; playerNum++)
             {
                 if (UserInput.IsPressed(Microsoft.Xna.Framework.Input.Buttons.A, playerNum) || UserInput.IsPressed(Microsoft.Xna.Framework.Input.Buttons.Start, playerNum))
                 {

@@ -188,7 +188,7 @@ namespace HeroesOfHat.Scenes.Menu
                     }
                 } else {
                     // With no controlling player, all four pads can drive the menu.
-                    for (int i = 0; i < 4; i++) {
+                    for (int i = 0; i < HoHConstants.GameConstants.MAX_USERS; i++) {
                         this.pollMenuControls(i);
                     }
                 }
@@ -196,7 +196,7 @@ namespace HeroesOfHat.Scenes.Menu
         }
 
         public void checkWhileCameraMoving() {
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < HoHConstants.GameConstants.MAX_USERS; i++) {
                 if (UserInput.IsPressed(Buttons.A, i) || UserInput.IsPressed(Buttons.Start, i)) {
                     checkPositionWhileCameraMoving();
                     return;
@@ -250,7 +250,7 @@ namespace HeroesOfHat.Scenes.Menu
                     }
 
                     if (entry.IsHighlighted) {
-                        int highlighterID = 16 + controllingPlayer.playerIntIndex;
+                        int highlighterID = (int)CommonRegion.P1_Icon + controllingPlayer.playerIntIndex;
                         TextureRegion highlighter = sceneManager.CommonAtlas.GetRegion((CommonRegion)highlighterID);
                         highlighter.Draw(spriteBatch, new Vector2(entry.Position.X - 80,
                                                     entry.Position.Y - highlighter.Width * .25f

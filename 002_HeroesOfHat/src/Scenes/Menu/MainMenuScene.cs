@@ -323,7 +323,7 @@ namespace HeroesOfHat.Scenes.Menu
                     return;
 
                 // All four pads are polled until one player takes control of the menu.
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < GameConstants.MAX_USERS; i++)
                 {
                     pollMenuControls(i);
                 }
@@ -334,7 +334,7 @@ namespace HeroesOfHat.Scenes.Menu
             }
             else
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < GameConstants.MAX_USERS; i++)
                 {
                     pollMenuControls(i);
                 }

@@ -119,7 +119,7 @@ namespace HeroesOfHat.Scenes.Menu
             }
             else
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < HoHConstants.GameConstants.MAX_USERS; i++)
                 {
                     this.pollMenuControls(i);
                 }

@@ -137,7 +137,7 @@ namespace HeroesOfHat.Scenes.Menu
             }
             else //Find the player that can control this screen.
             {
-                for (int i = 0; i < 4; i++) 
+                for (int i = 0; i < GameConstants.MAX_USERS; i++) 
                 {
                     pollMenuControls(i);
                 }

@@ -155,7 +155,7 @@ namespace HeroesOfHat.Scenes.Menu
             (state[2] ? gotPage : notPage).Draw(spriteBatch, pos);
 
             //Draw Highlighter behind the currently selected entry
-            int highlighterID = 16 + controllingPlayer.playerIntIndex;
+            int highlighterID = (int)CommonRegion.P1_Icon + controllingPlayer.playerIntIndex;
             TextureRegion highlighter = sceneManager.CommonAtlas.GetRegion((CommonRegion)highlighterID);
             highlighter.Draw(spriteBatch, new Vector2(huzzah.Position.X - 80,
                                         huzzah.Position.Y - highlighter.Width * .25f

@@ -32,7 +32,7 @@ namespace HeroesOfHat.Users.Input
         private static readonly GamePadState[] previousGamePadStates = new GamePadState[GameConstants.MAX_USERS];
 
         // Controller Vibration Variables
-        private static bool[] cvPulse = new bool[4];                // Pulse Flag. Set to false when pulse is complete.
+        private static bool[] cvPulse = new bool[GameConstants.MAX_USERS];                // Pulse Flag. Set to false when pulse is complete.
         private static Vector2[] cvTargetIntensity = new Vector2[] 
                                                                     { 
                                                                         Vector2.Zero, Vector2.Zero, Vector2.Zero, Vector2.Zero 
@@ -41,7 +41,7 @@ namespace HeroesOfHat.Users.Input
                                                                     { 
                                                                         Vector2.Zero, Vector2.Zero, Vector2.Zero, Vector2.Zero 
                                                                     };
-        private static float[] cvTransitionRate = new float[4];
+        private static float[] cvTransitionRate = new float[GameConstants.MAX_USERS];
         private static Vector2[] cvMode = new Vector2[] 
                                                                     { 
                                                                         Vector2.Zero, Vector2.Zero, Vector2.Zero, Vector2.Zero 
