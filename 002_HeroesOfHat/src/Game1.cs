@@ -45,8 +45,7 @@ namespace HeroesOfHat
             // Set after the pak manager is created, so it applies to that manager.
             Content.RootDirectory = "Content";
             graphics = new GraphicsDeviceManager(this);
-            // Built with counter-clockwise face culling; the shown code does not assign it to the
-            // device.
+            // Built with counter-clockwise face culling; nothing assigns it to the device.
             state = new RasterizerState();
             graphics.PreferredBackBufferWidth = HoHConstants.DisplayConstants.SCREEN_WIDTH;
             graphics.PreferredBackBufferHeight = HoHConstants.DisplayConstants.SCREEN_HEIGHT;

@@ -14,7 +14,7 @@ namespace HeroesOfHat.StateManagement
 
         #region Constructor
         /// <summary>
-        /// The player may be null; the shown code does not check it.
+        /// The player may be null; nothing here checks it.
         /// </summary>
         public PlayerEventArgs(Player player)
         {

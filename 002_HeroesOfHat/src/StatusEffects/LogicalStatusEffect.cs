@@ -20,7 +20,7 @@ namespace HeroesOfHat.StatusEffects
         public delegate bool ApplyEffect(WorldEntity entity, ref Vector3 data, GameTime gameTime);
 
         /// <summary>
-        /// Presumably matches the number of StatusEffectType values; nothing here enforces that.
+        /// Matches the number of StatusEffectType values; nothing enforces that.
         /// </summary>
         public static int TYPE_COUNT = 5;
 

@@ -239,7 +239,7 @@ namespace HeroesOfHat.UI
             // Pass on our matrices and render.
             Effect.CurrentTechnique.Passes[0].Apply();
 
-            // See the two-pass note: depth written only for texels that pass the alpha test, then
+            // Two passes: depth written only for texels that pass the alpha test, then
             // the leftovers blended without depth writes.
             if (ENSURE_OCCLUSION)
             {

@@ -12,7 +12,7 @@ namespace HeroesOfHat.Entity.Triggers
     class ChandelierRope : Trigger
     {
         /// <summary>
-        /// Set to true in the constructor, and nothing shown here changes it.
+        /// Set to true in the constructor, and nothing changes it.
         /// </summary>
         private bool chainUnbroken; //Alternative to checking the vectors position
         private GamePlayScene lvl;

@@ -68,7 +68,7 @@ namespace HeroesOfHat.Scenes.Menu
                 if (menuEntry.IsHighlighted == true)
                 {
                     // This relies on the per-player text regions being consecutive in
-                    // CommonRegion, starting at Player1Text.
+                    // CommonRegion, starting at P1_Icon.
                     int i = (int)CommonRegion.P1_Icon + controllingPlayer.playerIntIndex;
                     TextureRegion playerText = sceneManager.CommonAtlas.GetRegion((CommonRegion)i);
                     playerText.Draw(spriteBatch, new Vector2(menuEntry.Position.X - 80, menuEntry.Position.Y - (float)playerText.Width * .25f), 0.5f);

@@ -155,7 +155,7 @@ namespace HeroesOfHat.Scenes.Menu
                     current.Draw(gameTime);
                     if (current.IsHighlighted)
                     {
-                        // The button icon is picked by offset from MenuSelectGreenStart by player
+                        // The button icon is picked by offset from P1_Icon by player
                         // index, so each player's icons must sit in order after it. This needs a
                         // controlling player.
                         Int32 buttonIndex = (Int32)CommonRegion.P1_Icon + controllingPlayer.playerIntIndex;

@@ -33,7 +33,7 @@ namespace HeroesOfHat.Entity.Characters.Enemies.ScriptedEnemies
             velocityY = upVelocity;
         }
         /// <summary>
-        /// Not read by any code shown here.
+        /// Nothing reads it.
         /// </summary>
         public float MaxDistance { get; set; }
 
