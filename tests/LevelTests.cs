@@ -14,6 +14,7 @@ using HeroesOfHat.Scenes;
 using HeroesOfHat.Scenes.Levels;
 using HeroesOfHat.Scenes.Menu;
 using HeroesOfHat.StateManagement;
+using HeroesOfHat.StatusEffects;
 using HeroesOfHat.Users;
 using HeroesOfHat.Utility;
 using Microsoft.Xna.Framework;
@@ -172,6 +173,14 @@ namespace HeroesOfHat.Tests
             level.WorldManager.moveEntity(hero, knight.Position + new Vector3(1, 0, 0));
             Assert.True(game.StepUntil(() => hero.Health < HoHConstants.GameConstants.HERO_STARTING_HEALTH, 120));
             Assert.Equal(HoHConstants.GameConstants.HERO_STARTING_HEALTH - 3, hero.Health, 0.001f);
+
+            // A dragon-hat burn of 20 over 2 s takes 10 in its first second: the knight's status
+            // effects tick once a frame.
+            float health = knight.Health;
+            var burn = LogicalStatusEffect.Burn(StatusEffectRank.Heroic_Puzzle, 20, 2);
+            knight.StatusEffects.AddEffect(ref burn);
+            game.StepUntil(() => false, 60);
+            Assert.Equal(health - 10, knight.Health, 0.5f);
         }
 
         [Fact]

@@ -63,8 +63,6 @@ namespace HeroesOfHat.Entity.Characters.Enemies
 
         public override void Update(GameTime gameTime)
         {
-            // base.Update runs both here and at the end of this method, so base logic runs twice
-            // per frame.
             base.Update(gameTime);
 
             if (level == null)
@@ -109,7 +107,6 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                         enemyCooldownTime = MELEE_ENEMY_ATTACK_CD;
                     }
             }
-            base.Update(gameTime);
         }
 
         private void Attack(GameTime gameTime)
