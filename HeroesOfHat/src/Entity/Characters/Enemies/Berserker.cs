@@ -149,8 +149,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies
             //Only the attacking states apply damage and knock back.
             if (state == EnemyState.Attacking || state == EnemyState.Attacking_alt)
             {
-                // Knockback sign is the reverse of facing, so the push goes toward the berserker.
-                float pushForce = this.Facing == FacingDirection.Left ? MOVEMENT_SPEED : -MOVEMENT_SPEED;
+                // Knockback follows facing, so the push goes away from the berserker.
+                float pushForce = this.Facing == FacingDirection.Left ? -MOVEMENT_SPEED : MOVEMENT_SPEED;
                 LogicalStatusEffect lse = LogicalStatusEffect.KnockBack(StatusEffectRank.Harmful_Strong, pushForce, 0.5f);
                 // Damage is CHARGE_DAMAGE after a charge and ATTACK_DAMAGE otherwise.
                 float damage = state == EnemyState.Attacking_alt ? CHARGE_DAMAGE : ATTACK_DAMAGE;
