@@ -55,6 +55,8 @@ namespace HeroesOfHat.Entity.Characters.Enemies
                 // can keep tracking a stale hero.
                 distanceToHero = Vector3.Distance(nearestHero.Position, Position);
             }
+            // It stands still on Z unless the branch below moves it to line up with a hero.
+            this.velocity.Z = 0;
             if (nearestHero != null && distanceToHero < 15f)
             {
                 float zDiff = Math.Abs(nearestHero.Position.Z - Position.Z);
@@ -90,9 +92,10 @@ namespace HeroesOfHat.Entity.Characters.Enemies
 
         public void Attack(GameTime gameTime)
         {
-            // Aim is left unnormalized, so arrow speed grows with distance; a hero 10 units away
-            // gives a velocity of 160.
+            // Aim is a unit direction, so arrows fly at 16 whatever the distance; a hero at this X
+            // and Y gives no direction, and the arrow then flies the way the enemy faces.
             Vector3 aim = new Vector3(nearestHero.Position.X - this.Position.X, nearestHero.Position.Y - this.Position.Y, 0);
+            aim = aim == Vector3.Zero ? (Facing == FacingDirection.Left ? -Vector3.UnitX : Vector3.UnitX) : Vector3.Normalize(aim);
 
             // The left-facing quaternion is a half turn about Y and the other is identity,
             // flipping the arrow model to match facing.
