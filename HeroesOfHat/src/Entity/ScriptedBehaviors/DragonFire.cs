@@ -51,13 +51,11 @@ namespace HeroesOfHat.Entity.ScriptedBehaviors
         {
             float elapsed, temp;
 
+            // The random timer advances once a frame, however many heroes there are.
+            elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            timeToNextElapsed += elapsed;
             foreach (Hero hero in level.Heroes)
             {
-                // This sits inside the hero loop, so the random timer advances once per hero each
-                // frame: with three heroes, a 10 s interval elapses in about 3.3 s of game time.
-                elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
-                timeToNextElapsed += elapsed;
-
                 // Only an exact zero velocity counts as standing still; any drift resets the
                 // hero's stationary time.
                 if (hero.velocity == Vector3.Zero)
