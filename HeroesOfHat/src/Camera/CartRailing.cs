@@ -15,6 +15,8 @@ namespace HeroesOfHat.Camera
     /// </summary>
     class SplineCart
     {
+        // Each update moves the cart this part of a segment, one segment a second at 60 updates.
+        const float CART_STEP = 1f / 60f;
         Vector2[] curvePoints;
         Vector2 cartPosition;
         SplineDirection cartDirection;
@@ -43,15 +45,17 @@ namespace HeroesOfHat.Camera
         {
             if (this.cartDirection == SplineDirection.Stopped)
                 return;
-            // distancePercent is never changed in this class, so the position stays fixed within a
-            // segment unless set elsewhere.
+            // distancePercent heads for 1 going right and 0 going left, and stops there, at p3 or
+            // p2.
+            this.distancePercent = MathHelper.Clamp(this.distancePercent + (this.cartDirection == SplineDirection.Right ? CART_STEP : -CART_STEP), 0, 1);
             this.cartPosition = Vector2.CatmullRom(this.p1, this.p2, this.p3, this.p4, this.distancePercent);
             switch (this.cartDirection)
             {
                 case SplineDirection.Right:
-                    // Steps right only when the cart sits exactly on p3 and a further segment
+                    // Steps right only when the cart has reached p3, the end of the segment (the
+                    // curve's float sum there can miss p3 by a rounding), and a further segment
                     // exists within the last four points.
-                    if (this.cartPosition == this.p3 && this.p2Index + 1 < this.curvePoints.Length - 2)
+                    if (this.distancePercent == 1 && this.p2Index + 1 < this.curvePoints.Length - 2)
                     {
                         int i = this.p2Index;
                         p1 = curvePoints[i];
